@@ -1,0 +1,55 @@
+using FactoryService.Util;
+using Format.Controls;
+using Format.Utility;
+using Format.ViewModel;
+using FFmpegCore;
+using System.Windows;
+using System.Windows.Controls;
+using FactoryService;
+using Format.Resource.Text;
+using System.Windows.Media;
+using System.Windows.Media.Animation;
+using System.Windows.Threading;
+using FormatFactory.Utility;
+using Unosquare.FFME.Common;
+using Unosquare.FFME;
+
+namespace Format.View
+{
+    public partial class CutPage : Page
+    {
+        private Unosquare.FFME.MediaElement Media;
+
+        public CutPage()
+        {
+            InitializeComponent();
+            this.Loaded += new RoutedEventHandler(CutPage_Loaded);
+
+            
+        }
+
+        /// <summary>
+        /// Each Loaded adds a new player to CutPageGrid. It also replaces
+        /// MediaMentCollection.CutMediaElement, which other code uses to reach the player.
+        /// </summary>
+        private void CutPage_Loaded(object sender, RoutedEventArgs e)
+        {
+            Media = new Unosquare.FFME.MediaElement();
+            Media.Name = "Media";
+            Media.Background = new SolidColorBrush(Colors.White);
+            // Media starts playing as soon as it is opened.
+            Media.LoadedBehavior = Unosquare.FFME.Common.MediaPlaybackState.Play;
+            this.CutPageGrid.Children.Add(Media);
+
+            MediaMentCollection.CutMediaElement = Media;
+
+        }
+
+        public Grid MediaElementGrid
+        {
+            get { return this.CutPageGrid; }
+        }
+
+
+    }
+}

@@ -1,0 +1,28 @@
+using FactoryService.Util;
+using Format.Utility;
+using Format.ViewModel;
+using Format.Controls;
+using System.Windows;
+using System.Windows.Controls;
+using FactoryService;
+using Format.Resource.Text;
+using System.Windows.Threading;
+using Format.View.Settings;
+using FactoryControl;
+using Format.Service;
+using System.Windows.Media.Animation;
+using FormatFactory.Utility;
+
+namespace Format.View
+{
+    public partial class FormatPage : Page
+    {
+        /// <summary>
+        /// This page only loads its XAML and has no code-behind logic of its own.
+        /// </summary>
+        public FormatPage()
+        {
+            InitializeComponent();
+        }
+    }
+}

@@ -1,0 +1,41 @@
+using System.Windows;
+using System.Windows.Controls;
+using FactoryService;
+using Format.Utility;
+using System.Windows.Media;
+using Format.Properties;
+using FactoryService.Util;
+using Format.ViewModel;
+using Unosquare.FFME;
+using Unosquare.FFME.Common;
+using FormatFactory.Utility;
+
+namespace Format.View
+{
+    public partial class JoinPage : Page
+    {
+        public JoinPage()
+        {
+            InitializeComponent();
+
+            this.Loaded += new RoutedEventHandler(JoinPage_Loaded);
+         }
+
+        /// <summary>
+        /// Each Loaded adds a new player to JoinPageGrid. It also replaces
+        /// MediaMentCollection.JoinMediaElement, which other code uses to reach it.
+        /// </summary>
+        private void JoinPage_Loaded(object sender, RoutedEventArgs e)
+        {
+            Media = new Unosquare.FFME.MediaElement();
+            Media.Name = "Media";
+            // Parsing "white" gives the same colour as Colors.White on the cut page.
+            Media.Background = new SolidColorBrush((Color)ColorConverter.ConvertFromString("white"));
+            Media.LoadedBehavior = Unosquare.FFME.Common.MediaPlaybackState.Play;
+            this.JoinPageGrid.Children.Add(Media);
+
+            MediaMentCollection.JoinMediaElement = Media;
+        }
+        Unosquare.FFME.MediaElement Media;
+    }
+}
