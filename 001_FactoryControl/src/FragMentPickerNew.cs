@@ -128,9 +128,10 @@ namespace FactoryControl
             var num2 = _sliderRight.Value;
             var num3 = ActualWidth * (num / Maximum);
             var num4 = ActualWidth * (num2 / Maximum);
-            var num5 = num4 - num3;
-            // A right marker at zero also counts as invalid, even when the gap is wide.
-            if (num4 == 0.0 || num5 <= 10.0)
+            // SliderLeft holds the end and SliderRight the begin, so the gap is end minus begin.
+            var num5 = num3 - num4;
+            // An end marker at zero also counts as invalid.
+            if (num3 == 0.0 || num5 <= 10.0)
             {
                 return false;
             }

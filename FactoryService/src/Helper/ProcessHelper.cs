@@ -1,0 +1,23 @@
+using System.Diagnostics;
+
+namespace FactoryService.Helper
+{
+    public static class ProcessHelper
+    {
+        /// <summary>
+        /// Shows the file selected in its folder in the Windows shell.
+        /// </summary>
+        public static void OpenCommandFileExcuted(string path)
+        {
+            Process process = new Process()
+            {
+                StartInfo =
+                {
+                    FileName = "explorer",
+                    Arguments = "/select,\"" + path + "\""
+                }
+            };
+            process.Start();
+        }
+    }
+}
