@@ -19,7 +19,6 @@ using Format.Properties;
 using Adsjumbo.Core;
 using GalaSoft.MvvmLight.Ioc;
 using FactoryModel;
-using Format.Resource.Text;
 using FormatFactory.Utility;
 
 namespace Format
@@ -308,6 +307,38 @@ namespace Format
             Environment.Exit(0);
         }
 
+        /// <summary>
+        /// Side menu: the home page closes all panels, then asks for the side panels (index 1).
+        /// </summary>
+        private void btnHome_Click(object sender, RoutedEventArgs e)
+        {
+            AdsActionHelper.AdsCloseAction?.Invoke();
+            App.Locator.Main.CurrentPage = PageNavigateHelper.MainPage;
+            Task.Run(() => {
+                Thread.Sleep(200);
+                AdsActionHelper.AdsPageAction?.Invoke(1);
+            });
+        }
+
+        private void btnVideoFormat_Click(object sender, RoutedEventArgs e)
+        {
+            PageNavigateHelper.MainPage.btnVideoFormat_Click(sender, e);
+        }
+
+        private void btnVideoCut_Click(object sender, RoutedEventArgs e)
+        {
+            PageNavigateHelper.MainPage.btnVideoCut_Click(sender, e);
+        }
+
+        /// <summary>
+        /// Side menu: the "more" page shows no panels.
+        /// </summary>
+        private void btnMore_Click(object sender, RoutedEventArgs e)
+        {
+            AdsActionHelper.AdsCloseAction?.Invoke();
+            App.Locator.Main.CurrentPage = PageNavigateHelper.MorePage;
+        }
+
         private void CustomButton_Click(object sender, RoutedEventArgs e)
         {
             try
@@ -349,7 +380,7 @@ namespace Format.View
         /// Closes all panels first. It then switches page and asks for cut-page panels 2 and 3
         /// after 200 ms.
         /// </summary>
-        private void btnVideoCut_Click(object sender, RoutedEventArgs e)
+        internal void btnVideoCut_Click(object sender, RoutedEventArgs e)
         {
             AdsActionHelper.AdsCloseAction?.Invoke();
             App.Locator.Main.CurrentPage = PageNavigateHelper.CutPage;
@@ -369,7 +400,7 @@ namespace Format.View
         /// Coming from the home page, the panels are left as they are. From any other page the side
         /// panels are closed, then requested again through index 3.
         /// </summary>
-        private void btnVideoFormat_Click(object sender, RoutedEventArgs e)
+        internal void btnVideoFormat_Click(object sender, RoutedEventArgs e)
         {
             if (App.Locator.Main.CurrentPage == PageNavigateHelper.MainPage)
             {

@@ -127,21 +127,22 @@ namespace Format
             showItem.Header = LanguageHelper.GetValue("ShowWindow");
             showItem.Command = Locator.TaskbarIcon.ShowWindowCommand;
 
-            contextMenu.Items.Add(new MenuItem());
+            contextMenu.Items.Add(showItem);
 
             MenuItem hideItem = new MenuItem();
             hideItem.Header = LanguageHelper.GetValue("HideWindow");
             hideItem.Command = Locator.TaskbarIcon.HideWindowCommand;
-            contextMenu.Items.Add(new MenuItem());
+            contextMenu.Items.Add(hideItem);
 
             MenuItem applicationItem = new MenuItem();
             applicationItem.Header = LanguageHelper.GetValue("ExitApplication");
             applicationItem.Command = Locator.TaskbarIcon.ExitApplicationCommand;
-            contextMenu.Items.Add(new MenuItem());
+            contextMenu.Items.Add(applicationItem);
+            Taskbar.ContextMenu = contextMenu;
         }
         public App()
         {
-           
+            InitializeComponent();
             this.Exit += Application_Exit;
         }
         /// <summary>

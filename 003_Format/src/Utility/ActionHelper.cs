@@ -1,7 +1,5 @@
-using Newtonsoft.Json;
 using System;
 using System.Windows;
-using RestSharp;
 
 
 namespace Format.Utility

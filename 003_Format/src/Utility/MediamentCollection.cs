@@ -66,6 +66,9 @@ namespace Format.Utility
             JoinMediaElement.MediaStateChanged += App.Locator.JoinListPanel.MediaStateChanged;
             App.Locator.JoinListPanel.JoinMediaElement = JoinMediaElement;
             JoinMediaElement.PositionChanged += App.Locator.JoinListPanel.PositionChangeAction;
+            // The player raises MediaEnded before its change to Stop, so the next clip is opened
+            // and selected before MediaStateChanged sees that Stop.
+            JoinMediaElement.MediaEnded += (s, e) => App.Locator.JoinListPanel.NextSourceAction();
 
             
 

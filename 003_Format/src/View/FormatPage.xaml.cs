@@ -5,11 +5,8 @@ using Format.Controls;
 using System.Windows;
 using System.Windows.Controls;
 using FactoryService;
-using Format.Resource.Text;
 using System.Windows.Threading;
-using Format.View.Settings;
 using FactoryControl;
-using Format.Service;
 using System.Windows.Media.Animation;
 using FormatFactory.Utility;
 

@@ -9,6 +9,8 @@ using Format.ViewModel;
 using Unosquare.FFME;
 using Unosquare.FFME.Common;
 using FormatFactory.Utility;
+using GalaSoft.MvvmLight.Messaging;
+using System.Windows.Controls.Primitives;
 
 namespace Format.View
 {
@@ -37,5 +39,18 @@ namespace Format.View
             MediaMentCollection.JoinMediaElement = Media;
         }
         Unosquare.FFME.MediaElement Media;
+
+        /// <summary>
+        /// The timeline was moved: the view model finds the clip and the time in it.
+        /// </summary>
+        private void Timeline_DragCompleted(object sender, DragCompletedEventArgs e)
+        {
+            Messenger.Default.Send<double>(timeline.Value, MessengerHelper.JoinListResetPause);
+        }
+
+        private void Close_Click(object sender, RoutedEventArgs e)
+        {
+            App.Locator.JoinListPanel.CloseCommandExcuted();
+        }
     }
 }

@@ -13,6 +13,7 @@ namespace Format.View
 
         private void btnBack_Click(object sender, RoutedEventArgs e)
         {
+            App.Locator.Main.CurrentPage = Format.Utility.PageNavigateHelper.MainPage;
         }
 
         private void Button_Click(object sender, RoutedEventArgs e)

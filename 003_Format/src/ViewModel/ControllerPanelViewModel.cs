@@ -1,9 +1,7 @@
 using FactoryControl;
-using FactoryControl.Controls;
 using FactoryModel.Model;
 using FactoryService.Helper;
 using FactoryService.Util;
-using FormatFactory;
 using FormatFactory.Utility;
 using GalaSoft.MvvmLight;
 using GalaSoft.MvvmLight.Command;

@@ -273,6 +273,7 @@ namespace Format.ViewModel
             if (id != CurrentJoinListModel.Id)
             {
                 await JoinMediaElement.Close();
+                CurrentJoinListModel = JoinListModels[id];
                 MediamentHelper.PlayCommand(JoinMediaElement, CurrentJoinListModel.FileSource);
             }
             else
@@ -643,6 +644,7 @@ namespace Format.ViewModel
                                 {
                                     CurrentJoinListModel = JoinListModels[0];
                                 }
+                                MediamentHelper.PlayCommand(JoinMediaElement, CurrentJoinListModel.FileSource);
                             }
 
                             IsJoinListPanelOpen = false;

@@ -52,6 +52,22 @@ namespace Format.ViewModel
             OpenFolderCommand = new RelayCommand<VideoFormatModel>(OpenFolderCommandExcuted, false);
             OpenOriginFileCommand = new RelayCommand<VideoFormatModel>(OpenOriginFileCommandeExcuted, false);
             FormatCommand = new RelayCommand<VideoFormatModel>(FormatCommandExcuted, false);
+            Messenger.Default.Register<bool>(this, MessengerHelper.NoCanFormatModelToken, SetCanFormat);
+            Messenger.Default.Register<bool>(this, MessengerHelper.CanFormatModelToken, SetCanFormat);
+        }
+
+        /// <summary>
+        /// While a conversion runs no item may start another; the messages may come from a worker.
+        /// </summary>
+        private void SetCanFormat(bool canFormat)
+        {
+            Application.Current.Dispatcher.Invoke(() =>
+            {
+                foreach (var item in VideoFormats)
+                {
+                    item.CanFormat = canFormat;
+                }
+            });
         }
 
         private void StyleCommandExcuted(string type)
@@ -417,8 +433,7 @@ namespace Format.ViewModel
                             {
                                 if (queue.TryDequeue(out VideoFormatModel result))
                                 {
-                                    // Damaged files are dropped from models, and models.Count then
-                                    // tells whether any file was accepted.
+                                    // Damaged files are dropped from models.
                                     if (!AddFormatVideo(result))
                                     {
                                         models.Remove(result);
@@ -449,13 +464,11 @@ namespace Format.ViewModel
                         Thread.Sleep(100);
                     }
                     while (!countdownEvent.Wait(0));
-                    if (models.Count > 0)
+                    // The overlay goes whether or not any file was accepted.
+                    Application.Current.Dispatcher.Invoke(() =>
                     {
-                        Application.Current.Dispatcher.Invoke(() =>
-                        {
-                            App.Locator.Main.IsWaiting = false;
-                        });
-                    }
+                        App.Locator.Main.IsWaiting = false;
+                    });
                 });
             }
         }

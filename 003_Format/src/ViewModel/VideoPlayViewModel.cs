@@ -50,7 +50,7 @@ namespace Format.ViewModel
         /// Skips 10 s later, clamped to the end. At 55 s of 60 s it seeks to 60 s. NaturalDuration
         /// must have a value, or .Value throws.
         /// </summary>
-        private async void BackCommandExcuted()
+        private async void ForewardCommandExcuted()
         {
             if (MediaElement.Position + TimeSpan.FromSeconds(10) > MediaElement.NaturalDuration.Value)
             {
@@ -70,7 +70,7 @@ namespace Format.ViewModel
         /// <summary>
         /// Skips 30 s earlier, clamped to zero. From 20 s it seeks to 0, and from 45 s to 15 s.
         /// </summary>
-        private async void ForewardCommandExcuted()
+        private async void BackCommandExcuted()
         {
 
             if ((MediaElement.Position - TimeSpan.FromSeconds(30)).TotalSeconds < 0)

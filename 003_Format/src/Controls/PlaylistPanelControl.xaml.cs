@@ -1,0 +1,12 @@
+using System.Windows.Controls;
+
+namespace Format.Controls
+{
+    public partial class PlaylistPanelControl : UserControl
+    {
+        public PlaylistPanelControl()
+        {
+            InitializeComponent();
+        }
+    }
+}
