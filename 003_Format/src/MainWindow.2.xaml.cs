@@ -312,12 +312,7 @@ namespace Format
         /// </summary>
         private void btnHome_Click(object sender, RoutedEventArgs e)
         {
-            AdsActionHelper.AdsCloseAction?.Invoke();
-            App.Locator.Main.CurrentPage = PageNavigateHelper.MainPage;
-            Task.Run(() => {
-                Thread.Sleep(200);
-                AdsActionHelper.AdsPageAction?.Invoke(1);
-            });
+            MainPage.ShowPage(PageNavigateHelper.MainPage, 1);
         }
 
         private void btnVideoFormat_Click(object sender, RoutedEventArgs e)
@@ -382,11 +377,19 @@ namespace Format.View
         /// </summary>
         internal void btnVideoCut_Click(object sender, RoutedEventArgs e)
         {
+            ShowPage(PageNavigateHelper.CutPage, 2);
+        }
+
+        /// <summary>
+        /// Closes all panels, shows page and asks for the panels of adsIndex after 200 ms.
+        /// </summary>
+        internal static void ShowPage(Page page, int adsIndex)
+        {
             AdsActionHelper.AdsCloseAction?.Invoke();
-            App.Locator.Main.CurrentPage = PageNavigateHelper.CutPage;
+            App.Locator.Main.CurrentPage = page;
             Task.Run(() => {
                 Thread.Sleep(200);
-                AdsActionHelper.AdsPageAction?.Invoke(2);
+                AdsActionHelper.AdsPageAction?.Invoke(adsIndex);
             });
         }
 
@@ -408,12 +411,7 @@ namespace Format.View
                 return;
             }
 
-            AdsActionHelper.AdsCloseAction?.Invoke();
-            App.Locator.Main.CurrentPage = PageNavigateHelper.FormatPage;
-            Task.Run(() => {
-                Thread.Sleep(200);
-                AdsActionHelper.AdsPageAction?.Invoke(3);
-            });
+            ShowPage(PageNavigateHelper.FormatPage, 3);
         }
 
     }

@@ -633,7 +633,7 @@ namespace Format.ViewModel
                             }
                             else
                             {
-                                // When the player is idle, the first newly added slot is selected.
+                                // When the player is idle, the first newly added slot is selected and opened.
                                 // With 3 items already listed and 2 picked, that is index 3. With
                                 // an empty list before, both branches select index 0.
                                 if (JoinListModels.Count > dialog.FileNames.Length)
