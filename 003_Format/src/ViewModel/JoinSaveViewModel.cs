@@ -24,12 +24,10 @@ namespace Format.ViewModel
         public JoinSaveViewModel()
         {
             ConfirmCommand = new RelayCommand(ConfirmCommandExcuted);
-            CancelCommand = new RelayCommand(CancelCommandExcuted);
             OpenFolderCommand = new RelayCommand(OpenFolderCommandExcuted);
         }
 
         public RelayCommand ConfirmCommand { get; private set; }
-        public RelayCommand CancelCommand { get; private set; }
         public RelayCommand OpenFolderCommand { get; private set; }
 
         /// <summary>
@@ -77,11 +75,6 @@ namespace Format.ViewModel
             {
                 FolderName = dialog.FileName;
             }
-        }
-
-        private void CancelCommandExcuted()
-        {
-            DialogHost.CloseDialogCommand.Execute(null, null);
         }
 
         /// <summary>
