@@ -18,13 +18,15 @@ namespace FactoryTests
         }
 
         /// <summary>
-        /// Makes a clip of the given length and size, with a tone when audio is true.
+        /// Makes a clip of the given length, size and frame rate, with a tone when audio is true;
+        /// with no size, the tone alone.
         /// </summary>
-        public string Make(string name, int seconds, string size, bool audio)
+        public string Make(string name, int seconds, string size, bool audio, int rate = 25)
         {
             var path = Path.Combine(Folder, name);
+            var picture = size == null ? string.Empty : $" -f lavfi -i testsrc=duration={seconds}:size={size}:rate={rate}";
             var tone = audio ? $" -f lavfi -i sine=duration={seconds}" : string.Empty;
-            var ffmpeg = Process.Start(new ProcessStartInfo("ffmpeg", $"-y -loglevel error -f lavfi -i testsrc=duration={seconds}:size={size}:rate=25{tone} -pix_fmt yuv420p \"{path}\"") { UseShellExecute = false });
+            var ffmpeg = Process.Start(new ProcessStartInfo("ffmpeg", $"-y -loglevel error{picture}{tone} -pix_fmt yuv420p \"{path}\"") { UseShellExecute = false });
             ffmpeg.WaitForExit();
             return path;
         }

@@ -83,31 +83,36 @@ namespace FactoryTests
         }
 
         [Fact]
-        public void ThumbnailIsWritten()
+        public void ThumbnailIsWrittenWhereExitClears()
         {
             WindowsThumbnailProvider.BitmapToBitmapImage(clips.Make("thumb.mp4", 1, "320x240", false), 256, 144, ThumbnailOptions.None, out string source);
             Assert.True(new FileInfo(source).Length > 0);
+            Assert.Equal(ValueBase.ForamtImageDirectory, Path.GetDirectoryName(source));
             File.Delete(source);
         }
 
         [Fact]
         public void JoinGivesOneFileAtChosenSizeWithAudio()
         {
-            var models = new List<JoinListModel>
+            // Filled as the join list fills them: from the probe.
+            var models = new List<JoinListModel>();
+            foreach (var path in new[] { clips.Make("a.mp4", 2, "320x240", true), clips.Make("b.mp4", 3, "160x90", false, 30), clips.Make("c.mp3", 2, null, true) })
             {
-                new JoinListModel { FileSource = clips.Make("a.mp4", 2, "320x240", true), HasAudio = true, Duration = TimeSpan.FromSeconds(2) },
-                new JoinListModel { FileSource = clips.Make("b.mp4", 3, "160x90", false), HasAudio = false, Duration = TimeSpan.FromSeconds(3) }
-            };
-            string output = "a_Join2";
+                TimeSpan time = TimeSpan.Zero;
+                string size = null, bitrate = null, container = null, codec = null, fps = null;
+                bool audio = VideoCmdHelper.GetVideoAllDuration(path, ref time, ref size, ref bitrate, ref container, ref codec, ref fps);
+                models.Add(new JoinListModel { FileSource = path, HasAudio = audio, Duration = time, Rate = size, FormatRate = fps });
+            }
+            string output = "a_Join3";
             var reached = TimeSpan.Zero;
             new CmdVideoJoinHelper(models, time => reached = time).RunVideoJoin(320, 240, Path.Combine(clips.Folder, "join"), ref output);
 
             TimeSpan duration = TimeSpan.Zero;
             string rate = null, other = null, format = null, codeStyle = null, formatRate = null;
             Assert.True(VideoCmdHelper.GetVideoAllDuration(output, ref duration, ref rate, ref other, ref format, ref codeStyle, ref formatRate));
-            AssertAbout(5, duration);
-            Assert.Equal("320x240", rate);
-            Assert.True(reached > TimeSpan.FromSeconds(4));
+            AssertAbout(7, duration);
+            Assert.Equal(("320x240", "25 fps"), (rate, formatRate));
+            Assert.True(reached > TimeSpan.FromSeconds(6));
         }
     }
 }
