@@ -197,27 +197,27 @@ namespace FactoryControl
                 var p = e.GetPosition(this);
                 // Maps the pointer x onto 0 to Maximum and assumes Minimum is 0. For a width of
                 // 200 and a Maximum of 100, x = 50 gives 25.
-                this.Value = p.X / this.ActualWidth * this.Maximum;
+                SetCurrentValue(ValueProperty, p.X / this.ActualWidth * this.Maximum);
             }
             
             base.OnMouseMove(e);
         }
 
         /// <summary>
-        /// Holds Value inside BeginValue and EndValue. Writing Value causes this control's value
-        /// change rather than SliderActual's.
+        /// Holds Value inside BeginValue and EndValue. Value is moved with SetCurrentValue, here
+        /// and wherever this control moves it, so that a one-way binding on it stays in place.
         /// </summary>
         private void _sliderActual_ValueChanged(object sender, RoutedPropertyChangedEventArgs<double> e)
         {
             if (e.NewValue < BeginValue)
             {
-                Value = BeginValue;
+                SetCurrentValue(ValueProperty, BeginValue);
                 return;
             }
 
             if (e.NewValue > EndValue)
             {
-                Value = EndValue;
+                SetCurrentValue(ValueProperty, EndValue);
             }
         }
 
@@ -239,7 +239,7 @@ namespace FactoryControl
             }
             if (Value < e.NewValue)
             {
-                Value = BeginValue;
+                SetCurrentValue(ValueProperty, BeginValue);
             }
             // Stops the drag on this thumb when the markers come within 10 pixels of each other.
             if (!AppleValuesChanges())
@@ -272,7 +272,7 @@ namespace FactoryControl
             }
             if (Value > e.NewValue)
             {
-                Value = EndValue;
+                SetCurrentValue(ValueProperty, EndValue);
             }
             if (!AppleValuesChanges())
             {
