@@ -113,6 +113,7 @@ namespace FactoryControl
         protected override void OnRenderSizeChanged(SizeChangedInfo sizeInfo)
         {
             base.OnRenderSizeChanged(sizeInfo);
+            ClipSlider();
         }
 
         public override void OnApplyTemplate()

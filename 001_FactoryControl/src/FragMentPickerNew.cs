@@ -181,7 +181,7 @@ namespace FactoryControl
         {
             IsMouseDowm = true;
 
-            base.OnPreviewMouseDown(e);
+            base.OnPreviewMouseLeftButtonDown(e);
         }
 
         protected override void OnPreviewMouseLeftButtonUp(MouseButtonEventArgs e)
@@ -192,6 +192,8 @@ namespace FactoryControl
 
         protected override void OnMouseMove(MouseEventArgs e)
         {
+            // The button may have been released outside the control, where no up event reaches it.
+            IsMouseDowm &= e.LeftButton == MouseButtonState.Pressed;
             if (IsMouseDowm)
             {
                 var p = e.GetPosition(this);
