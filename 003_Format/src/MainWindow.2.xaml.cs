@@ -284,7 +284,7 @@ namespace Format
             if (WindowState == WindowState.Maximized)
             {
                 WindowState = WindowState.Normal;
-                FactoryService.Util.WindowStatus.DisableDisplayTimeout();
+                FactoryService.Util.WindowStatus.EnableDisplayTimeout();
                 App.Locator.Main.ShowMenu = true;
             }
             else

@@ -27,11 +27,16 @@ namespace Format.View
         }
 
         /// <summary>
-        /// Each Loaded adds a new player to CutPageGrid. It also replaces
-        /// MediaMentCollection.CutMediaElement, which other code uses to reach the player.
+        /// The first Loaded adds the player to CutPageGrid and hands it to
+        /// MediaMentCollection.CutMediaElement, which other code uses to reach the player. Later
+        /// Loaded events, when the page is shown again, keep that player.
         /// </summary>
         private void CutPage_Loaded(object sender, RoutedEventArgs e)
         {
+            if (Media != null)
+            {
+                return;
+            }
             Media = new Unosquare.FFME.MediaElement();
             Media.Name = "Media";
             Media.Background = new SolidColorBrush(Colors.White);

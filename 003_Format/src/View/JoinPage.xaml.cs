@@ -24,11 +24,16 @@ namespace Format.View
          }
 
         /// <summary>
-        /// Each Loaded adds a new player to JoinPageGrid. It also replaces
-        /// MediaMentCollection.JoinMediaElement, which other code uses to reach it.
+        /// The first Loaded adds the player to JoinPageGrid and hands it to
+        /// MediaMentCollection.JoinMediaElement, which other code uses to reach it. Later Loaded
+        /// events, when the page is shown again, keep that player.
         /// </summary>
         private void JoinPage_Loaded(object sender, RoutedEventArgs e)
         {
+            if (Media != null)
+            {
+                return;
+            }
             Media = new Unosquare.FFME.MediaElement();
             Media.Name = "Media";
             // Parsing "white" gives the same colour as Colors.White on the cut page.

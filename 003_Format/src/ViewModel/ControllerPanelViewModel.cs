@@ -102,7 +102,7 @@ namespace Format.ViewModel
                 // The progress shown is simulated; it is not read from the cut. It rises 1 per 200
                 // ms tick up to 10, so 10 is reached after about 2 s. After that each tick adds
                 // 0.01 to 0.19, and it stops climbing once above 99. The loop ends only when the
-                // token is cancelled after RunVideoCut returns.
+                // token is cancelled after RunVideoCut returns or throws.
                 Task.Run(() =>
                 {
                     Random rd = new Random();
@@ -134,8 +134,14 @@ namespace Format.ViewModel
                 // outFileName is passed by ref, and the progress task's closure captures the same
                 // local. So the file opened at the end is whatever name RunVideoCut writes back,
                 // not the FileName typed in the dialog.
-                helper.RunVideoCut(BeginValue, EndValue, FolderName, ref outFileName);
-                tokenSource.Cancel();
+                try
+                {
+                    helper.RunVideoCut(BeginValue, EndValue, FolderName, ref outFileName);
+                }
+                finally
+                {
+                    tokenSource.Cancel();
+                }
             });
         }
 
@@ -149,11 +155,10 @@ namespace Format.ViewModel
 
         private void StartCutCommandExcuted()
         {
-            // Title is expected to contain a '.'. The extension is stripped and "_cut" is
-            // appended, so "clip.mp4" gives "clip_cut". With no '.', LastIndexOf returns -1 and
-            // Substring throws.
+            // The extension is stripped and "_cut" is appended, so "clip.mp4" gives "clip_cut". A
+            // title with no '.' is kept whole.
             int index = App.Locator.PlayListPanel.CurrentVideoCutModel.Title.LastIndexOf('.');
-            FileName = App.Locator.PlayListPanel.CurrentVideoCutModel.Title.Substring(0, index) + "_cut";
+            FileName = (index < 0 ? App.Locator.PlayListPanel.CurrentVideoCutModel.Title : App.Locator.PlayListPanel.CurrentVideoCutModel.Title.Substring(0, index)) + "_cut";
             var view = new CutSetting();
             DialogHost.Show(view, "RootDialog", RootDialog.ClosingEventHandler);
         }
@@ -164,7 +169,7 @@ namespace Format.ViewModel
             if (window.WindowState == WindowState.Maximized)
             {
                 window.WindowState = WindowState.Normal;
-                WindowStatus.DisableDisplayTimeout();
+                WindowStatus.EnableDisplayTimeout();
                 // The menu is shown only when the window is not maximized.
                 App.Locator.Main.ShowMenu = true;
             }

@@ -217,6 +217,11 @@ namespace Format.ViewModel
                 {
                     JoinListModels = new ObservableCollection<JoinListModel>(AllVideoJoinModels);
                 }
+                // Playback indexes JoinListModels by Id, so the shown items are renumbered.
+                for (int i = 0; i < JoinListModels.Count; i++)
+                {
+                    JoinListModels[i].Id = i;
+                }
                 RaisePropertyChanged("PlaylistSearchString");
             }
         }
@@ -435,11 +440,11 @@ namespace Format.ViewModel
             //设置格式界面的大小分辨率
             saveSetting.SetRate(widthRate.ToString(), heightRate.ToString());
 
-            // Needs at least one item, and the first title must contain a '.', or Substring gets
-            // -1 and throws. "clip.mp4" with 3 items suggests "clip_Join3".
+            // Needs at least one item. "clip.mp4" with 3 items suggests "clip_Join3"; a first
+            // title with no '.' is kept whole.
             int index = JoinListModels[0].Title.LastIndexOf('.');
 
-            string outputPath = JoinListModels[0].Title.Substring(0, index);
+            string outputPath = index < 0 ? JoinListModels[0].Title : JoinListModels[0].Title.Substring(0, index);
             //设置保存界面的输入框文字
             App.Locator.JoinSave.FileName = string.Format("{0}_Join{1}", outputPath, JoinListModels.Count);
             //弹出格式框
@@ -534,8 +539,8 @@ namespace Format.ViewModel
                             if (App.Locator.JoinListPanel.CurrentJoinListModel.Id == id)
                             {
                                 await JoinMediaElement.Seek(currentWatch);
-                                break;
                             }
+                            break;
                         }
                         currentWatch -= oneTimeSpan;
                     }
@@ -634,11 +639,11 @@ namespace Format.ViewModel
                             else
                             {
                                 // When the player is idle, the first newly added slot is selected and opened.
-                                // With 3 items already listed and 2 picked, that is index 3. With
+                                // With 3 items already listed and 2 accepted, that is index 3. With
                                 // an empty list before, both branches select index 0.
-                                if (JoinListModels.Count > dialog.FileNames.Length)
+                                if (actualModels.Count > 0 && JoinListModels.Count > actualModels.Count)
                                 {
-                                    CurrentJoinListModel = JoinListModels[JoinListModels.Count - dialog.FileNames.Length];
+                                    CurrentJoinListModel = JoinListModels[JoinListModels.Count - actualModels.Count];
                                 }
                                 else
                                 {
@@ -706,7 +711,11 @@ namespace Format.ViewModel
             model.FormatRate = formatRate;
             App.Current.Dispatcher.Invoke(() =>
             {
-                JoinListModels.Add(model);
+                // The shown list takes the model only when it passes the current search.
+                if (string.IsNullOrWhiteSpace(m_PlaylistSearchString) || model.FileSource.Contains(m_PlaylistSearchString))
+                {
+                    JoinListModels.Add(model);
+                }
                 AllVideoJoinModels.Add(model);
             });
             return true;

@@ -96,12 +96,12 @@ namespace Format.ViewModel
 
                         if (!mediaelement.IsOpen && AllVideoCutModels.Count > 0)
                         {
-                            // This starts playback at the first file of this batch. For example,
-                            // with 2 existing items and 3 new files all accepted, the count is 5
-                            // and index 5 - 3 = 2 is the first new item.
-                            if (AllVideoCutModels.Count > dialog.FileNames.Length)
+                            // This starts playback at the first accepted file of this batch. For
+                            // example, with 2 existing items and 3 new files accepted, the count is
+                            // 5 and index 5 - 3 = 2 is the first new item.
+                            if (actualModels.Count > 0 && AllVideoCutModels.Count > actualModels.Count)
                             {
-                                CurrentVideoCutModel = AllVideoCutModels[AllVideoCutModels.Count - dialog.FileNames.Length];
+                                CurrentVideoCutModel = AllVideoCutModels[AllVideoCutModels.Count - actualModels.Count];
                             }
                             else
                             {
@@ -161,7 +161,11 @@ namespace Format.ViewModel
             Application.Current.Dispatcher.Invoke(() =>
             {
                 AllVideoCutModels.Add(model);
-                VideoCutModels.Add(model);
+                // The shown list takes the model only when it passes the current search.
+                if (string.IsNullOrWhiteSpace(m_PlaylistSearchString) || model.MediaSource.Contains(m_PlaylistSearchString))
+                {
+                    VideoCutModels.Add(model);
+                }
             });
             return true;
         }
@@ -193,8 +197,11 @@ namespace Format.ViewModel
             VideoCutModels.Remove(obj);
             if (AllVideoCutModels.Count > 0)
             {
-                // After any removal, the first remaining item becomes current.
-                CurrentVideoCutModel=AllVideoCutModels[0];
+                // When the current item is removed, the first remaining item becomes current.
+                if (obj == CurrentVideoCutModel)
+                {
+                    CurrentVideoCutModel=AllVideoCutModels[0];
+                }
             }
             else
             {

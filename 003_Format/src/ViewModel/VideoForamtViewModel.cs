@@ -109,6 +109,7 @@ namespace Format.ViewModel
                 }
             };
             process.Start();
+            process.Dispose();
         }
 
         private void OpenFolderCommandExcuted(VideoFormatModel obj)
@@ -122,6 +123,7 @@ namespace Format.ViewModel
                 }
             };
             process.Start();
+            process.Dispose();
         }
 
         private void OpenCommandExcuted(VideoFormatModel model)
@@ -433,10 +435,14 @@ namespace Format.ViewModel
                             {
                                 if (queue.TryDequeue(out VideoFormatModel result))
                                 {
-                                    // Damaged files are dropped from models.
+                                    // Damaged files are dropped from models; up to three workers
+                                    // do this at once, so it is done under a lock.
                                     if (!AddFormatVideo(result))
                                     {
-                                        models.Remove(result);
+                                        lock (models)
+                                        {
+                                            models.Remove(result);
+                                        }
                                     }
                                     countdownEvent.Signal();
                                 }
@@ -455,7 +461,10 @@ namespace Format.ViewModel
 
                                     if (!AddFormatVideo(result))
                                     {
-                                        models.Remove(result);
+                                        lock (models)
+                                        {
+                                            models.Remove(result);
+                                        }
                                     }
                                     countdownEvent.Signal();
                                 }

@@ -18,6 +18,7 @@ namespace FactoryService.Helper
                 }
             };
             process.Start();
+            process.Dispose();
         }
     }
 }

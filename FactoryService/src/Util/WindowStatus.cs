@@ -15,11 +15,19 @@ namespace FactoryService.Util
         private static extern uint SetThreadExecutionState(uint flags);
 
         /// <summary>
-        /// Keeps the display and the system from going to sleep while the program runs.
+        /// Keeps the display and the system from going to sleep until EnableDisplayTimeout.
         /// </summary>
         public static void DisableDisplayTimeout()
         {
             SetThreadExecutionState(ES_CONTINUOUS | ES_SYSTEM_REQUIRED | ES_DISPLAY_REQUIRED);
+        }
+
+        /// <summary>
+        /// Lets the display and the system go to sleep again.
+        /// </summary>
+        public static void EnableDisplayTimeout()
+        {
+            SetThreadExecutionState(ES_CONTINUOUS);
         }
     }
 }
