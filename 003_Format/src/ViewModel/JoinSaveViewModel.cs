@@ -96,13 +96,20 @@ namespace Format.ViewModel
             saveWindow.Show();
             Task.Run(() =>
             {
-                new CmdVideoJoinHelper(models, time => saveWindow.ProgressUpdate(time.TotalSeconds / total * 100))
-                    .RunVideoJoin(joinWidth, joinHeight, folder, ref outFileName);
-                Application.Current.Dispatcher.Invoke(() =>
+                try
                 {
-                    saveWindow.Close();
-                    ProcessHelper.OpenCommandFileExcuted(outFileName);
-                });
+                    new CmdVideoJoinHelper(models, time => saveWindow.ProgressUpdate(time.TotalSeconds / total * 100))
+                        .RunVideoJoin(joinWidth, joinHeight, folder, ref outFileName);
+                }
+                finally
+                {
+                    // The window closes also when the join throws, as the cut's progress does.
+                    Application.Current.Dispatcher.Invoke(() =>
+                    {
+                        saveWindow.Close();
+                        ProcessHelper.OpenCommandFileExcuted(outFileName);
+                    });
+                }
             });
         }
     }
