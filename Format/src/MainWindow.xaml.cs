@@ -1,294 +1,363 @@
-using Format.ViewModel;
-using System.ComponentModel;
+using System;
+using System.Diagnostics;
+using System.Threading;
+using System.Threading.Tasks;
 using System.Windows;
 using System.Windows.Controls;
+using System.Windows.Documents;
+using System.Windows.Input;
+using System.Windows.Media.Animation;
+using System.Windows.Threading;
+using Format.View;
+using Format.Utility;
+using System.Web;
+using Format.Controls;
+using FactoryControl;
+using Format.ViewModel;
+using System.IO.Pipes;
+using Format.Properties;
+using Adsjumbo.Core;
+using GalaSoft.MvvmLight.Ioc;
+using FactoryModel;
 using FormatFactory.Utility;
-using System.Text;
-using Unosquare.FFME;
-using System;
-using GalaSoft.MvvmLight.Messaging;
-
 
 namespace Format
 {
-    /// <summary>
-    /// Window1.xaml 的交互逻辑
-    /// </summary>
-    public partial class Window1 : Window
+    public partial class MainWindow : Window
     {
-        public Window1()
+        private DateTime LastMouseMoveTime;
+        private Point LastMousePosition;
+        private DispatcherTimer MouseMoveTimer;
+
+        /// <summary>
+        /// Ad panel indices follow the array order in MainWindow_Loaded: 0 left, 1 right, 2 and 3
+        /// the right-aligned banners, 4 the bottom-centred banner.
+        /// </summary>
+        public MainWindow()
         {
             InitializeComponent();
+            new WindowBehaviorHelper(this);
+            this.title.CloseEvent += title_CloseEvent;
+            this.title.HideEvent += title_HideEvent;
+
+            this.title.MaxEvent += title_MaxEvent;
+            this.title.DoubleClickEvent += title_DoubleClickEvent;
+            this.Closed += MainWindow_Closed;
+            this.SizeChanged += MainWindow_SizeChanged;
+
+            // Pages call this to close every panel before switching the frame's content.
+            AdsActionHelper.AdsCloseAction += () =>
+            {
+                adsjumboHelper?.Close();
+            };
+
+            // Acts only while the cut page is shown: true refreshes panels 2 and 3, false closes
+            // them. Dispatcher.Invoke lets a worker thread raise it.
+            AdsActionHelper.CutAdsjumboPanelOpenAction += (flag) =>
+            {
+                this.Dispatcher.Invoke(() =>
+                {
+                    if (this.mainFrame.Content is CutPage)
+                    {
+                        if (!flag)
+                        {
+                            adsjumboHelper?.Close(2);
+                            adsjumboHelper?.Close(3);
+                        }
+                        else
+                        {
+                            adsjumboHelper?.Update(2);
+                            adsjumboHelper?.Update(3);
+                        }
+                    }
+                });
+            };
+
+            // Panel 4 follows the media-open flag whatever page is current.
+            AdsActionHelper.CutAdsjumboActionMediaOpen += (flag) => {
+                this.Dispatcher.Invoke(() =>
+                {
+                    if (flag)
+                    {
+                        adsjumboHelper?.Update(4);
+                    }
+                    else
+                    {
+                        adsjumboHelper?.Close(4);
+                    }
+                });
+            };
+
+            // Assigned with =, so it replaces any earlier handler. MainPage already waits 200 ms
+            // before calling this, so a panel refresh lands about 400 ms after the page switch.
+            AdsActionHelper.AdsPageAction = (index) =>
+            {
+                if (index == 2)
+                {
+                    Task.Run(() =>
+                    {
+                        Thread.Sleep(200);
+                        this.Dispatcher.Invoke(() =>
+                        {
+                            adsjumboHelper?.Update(2);
+                            adsjumboHelper?.Update(3);
+                        });
+                    });
+                }
+                else if(index == 3 || index == 1)
+                {
+                    // Skips the update while either side panel still reports a running process, so
+                    // a running panel is not refreshed again.
+                    if (adsjumboHelper != null && !adsjumboHelper.IsRunProcess(0) && !adsjumboHelper.IsRunProcess(1))
+                    {
+                        Task.Run(() =>
+                        {
+                            Thread.Sleep(200);
+                            this.Dispatcher.Invoke(() =>
+                            {
+                                adsjumboHelper?.Update(0);
+                                adsjumboHelper?.Update(1);
+                            });
+                        });
+                    }
+                }
+            };
+
+            MainWindow_Loaded();
         }
-    }
-    public partial class App : Application
-    {
-        /// <summary>
-        /// Gets the current <see cref="ViewModelLocator"/> instance
-        /// in use by the <see cref="App"/>.
-        /// </summary>
-        public static ViewModelLocator Locator
+
+
+        private Storyboard HideControllerAnimation
         {
             get
             {
-                return Current.Resources["Locator"] as ViewModelLocator;
+                return FindResource("HideControlOpacity") as Storyboard;
             }
         }
-
-        /// <summary>
-        /// Checks if the current <see cref="App"/> instance is
-        /// running inside Blend.
-        /// </summary>
-        public static bool IsInDesignMode
+        private Storyboard ShowControllerAnimation
         {
             get
             {
-                // When Current is not an App, for example under a designer host, this reports
-                // design mode.
-                if (!(Current is App))
-                    return true;
-
-                return (bool)DesignerProperties.IsInDesignModeProperty
-                    .GetMetadata(typeof(DependencyObject)).DefaultValue;
+                return FindResource("ShowControlOpacity") as Storyboard;
             }
         }
-        public readonly static FactoryService.Util.WindowStatus	PreviousWindowStatus = new FactoryService.Util.WindowStatus();
-        private void Application_Startup(object sender, StartupEventArgs e)
+        bool m_IsCaptureInProgress = false;
+        readonly object ScreenshotSyncLock = new object();
+        readonly object RecorderSyncLock = new object();
+        bool IsControllerHideCompleted = false;
+
+
+        /// <summary>
+        /// Example: height 800 gives y = 100, which centres the 600-high side panels. If the height
+        /// is under 600, y is negative. Max hides the menu when maximized, so the left panel goes
+        /// to x 0 there and to 80 otherwise.
+        /// </summary>
+        private void MainWindow_SizeChanged(object sender, SizeChangedEventArgs e)
         {
-            // The handlers are registered first so that failures in the later startup steps are
-            // still reported.
-            DispatcherUnhandledException += App_DispatcherUnhandledException;
-            System.Threading.Tasks.TaskScheduler.UnobservedTaskException += TaskScheduler_UnobservedTaskException;
+            var y = (int)(ActualHeight - 600) / 2;
+            if (WindowState == WindowState.Maximized)
+            {
+                adsjumboHelper?.MoveAdsjumbo(0, 0, y);
+            }
+            else
+            {
+                adsjumboHelper?.MoveAdsjumbo(0, 80, y);
+                
+            }
 
-            FactoryService.Util.ValueBase.LoadData();
+            adsjumboHelper?.MoveAdsjumbo(1, (int)ActualWidth - 170, y);
 
-            AppDomain.CurrentDomain.UnhandledException += CurrentDomain_UnhandledException;
+            // Example: width 1200 and height 800 put banners 2 and 3 at x 732, with y 100 and 670.
+            // Banner 4 goes to x (1200 - 314) / 2 = 443.
+            int w = (int)ActualWidth - 468;
+            int h = (int)ActualHeight - 130;
+            adsjumboHelper?.MoveAdsjumbo(2, w, 100);
+            adsjumboHelper?.MoveAdsjumbo(3, w, h);
+            adsjumboHelper?.MoveAdsjumbo(4, (((int)ActualWidth - 234 - 80)/2), (int)ActualHeight - 60);
+        }
 
-            // With a single argument Path.Combine returns the base directory itself, so the FFmpeg
-            // libraries are looked for beside the executable.
-            Unosquare.FFME.Library.FFmpegDirectory = System.IO.Path.Combine(AppDomain.CurrentDomain.BaseDirectory);
-            Unosquare.FFME.Library.FFmpegLoadModeFlags = FFmpeg.AutoGen.FFmpegLoadMode.FullFeatures;
+        /// <summary>
+        /// Panels are closed before shutdown. Environment.Exit then ends the process even if other
+        /// threads are still running.
+        /// </summary>
+        private void MainWindow_Closed(object sender, EventArgs e)
+        {
+            this.adsjumboHelper?.Close();
+            Application.Current.Shutdown();
+            Environment.Exit(0);
+        }
+
+        AdsjumboHelper adsjumboHelper;
+        /// <summary>
+        /// 窗口加载事件
+        /// </summary>
+        private void MainWindow_Loaded()
+        {
+            // This runs from the constructor, before layout has set ActualWidth and ActualHeight.
+            // Posting at DispatcherPriority.Loaded delays creation until layout has run, so the
+            // positions below use real sizes.
+            Task.Run(() =>
+            {
+                this.Dispatcher.Invoke(new Action(() => 
+                {
+                    // Panels 2 to 4 start with IsShow false and appear only through Update.
+                    adsjumboHelper = new AdsjumboHelper(60, new AdsjumboCore[] {
+                    //左侧广告栏
+                    new AdsjumboCore()
+                    {
+                        ApplicationId = "YOUR_ADSJUMBO_APPLICATION_ID",
+                        Width = 160,
+                        Height = 600,
+                        Left = 80,
+                        Top = ((int)ActualHeight - 600) / 2
+                    },
+                    //右侧广告栏
+                    new AdsjumboCore()
+                    {
+                        ApplicationId = "YOUR_ADSJUMBO_APPLICATION_ID",
+                        Width = 160,
+                        Height = 600,
+                        Left = (int)ActualWidth - 160,
+                        Top = ((int)ActualHeight - 600) / 2
+                    },
+                    //视频剪辑广告1
+                    new AdsjumboCore()
+                    {
+                        ApplicationId = "YOUR_ADSJUMBO_APPLICATION_ID",
+                        Width = 468,
+                        Height = 60,
+                        Left = (int)ActualWidth - 470,
+                        Top = 100,
+                        IsShow = false
+                    },
+                     //视频剪辑广告2
+                    new AdsjumboCore()
+                    {
+                        ApplicationId = "YOUR_ADSJUMBO_APPLICATION_ID",
+                        Width = 468,
+                        Height = 60,
+                        Left = (int)ActualWidth - 470,
+                        Top = (int)ActualHeight - 130,
+                        IsShow = false
+
+                    },
+                    //视频格式转换广告
+                    new AdsjumboCore()
+                    {
+                        ApplicationId = "YOUR_ADSJUMBO_APPLICATION_ID",
+                        Width = 468,
+                        Height = 60,
+                        Left = ((int)ActualWidth - 234 - 80)/2,
+                        Top = (int)ActualHeight - 60,
+                        IsShow = false
+                    } });
+                }),System.Windows.Threading.DispatcherPriority.Loaded);
+            });
+        }
 
 
+        static readonly Key[] TogglePlayPauseKeys = { Key.Play, Key.MediaPlayPause, Key.Space };
 
-            // Multithreaded video is turned off while a debugger is attached.
-            Unosquare.FFME.Library.EnableWpfMultiThreadedVideo = !System.Diagnostics.Debugger.IsAttached;
-
-
-            // Start the UI
-            Current.MainWindow = new MainWindow();
-            Current.MainWindow.Show();
+        private void title_DoubleClickEvent()
+        {
+            Max();
+        }
 
 
-            // This must run before TaskbarIconInit, which reads texts through
-            // LanguageHelper.GetValue.
-            LanguageHelper.LoadLanguage();
+        private void Window_MouseLeftButtonDown(object sender, MouseButtonEventArgs e)
+        {
+            this.DragMove();
+        }
+
+        void title_MaxEvent()
+        {
+           Max();
+            
+        }
+
+        /// <summary>
+        /// Toggles maximize. The menu is hidden only while maximized, and MainWindow_SizeChanged
+        /// relies on this when it places panel 0.
+        /// </summary>
+        void Max()
+        {
+            if (WindowState == WindowState.Maximized)
+            {
+                WindowState = WindowState.Normal;
+                FactoryService.Util.WindowStatus.EnableDisplayTimeout();
+                App.Locator.Main.ShowMenu = true;
+            }
+            else
+            {
+                WindowState = WindowState.Maximized;
+                FactoryService.Util.WindowStatus.DisableDisplayTimeout();
+                App.Locator.Main.ShowMenu = false;
+            }
+        }
+
+        void title_HideEvent()
+        {
+            this.WindowState = WindowState.Minimized;
+        }
+
+        void title_CloseEvent()
+        {
+            // Ends the process directly, so MainWindow_Closed and its panel cleanup do not run on
+            // this path.
+            Environment.Exit(0);
+        }
+
+        /// <summary>
+        /// Side menu: the home page closes all panels, then asks for the side panels (index 1).
+        /// </summary>
+        private void btnHome_Click(object sender, RoutedEventArgs e)
+        {
+            MainPage.ShowPage(PageNavigateHelper.MainPage, 1);
+        }
+
+        private void btnVideoFormat_Click(object sender, RoutedEventArgs e)
+        {
+            PageNavigateHelper.MainPage.btnVideoFormat_Click(sender, e);
+        }
+
+        private void btnVideoCut_Click(object sender, RoutedEventArgs e)
+        {
+            PageNavigateHelper.MainPage.btnVideoCut_Click(sender, e);
+        }
+
+        /// <summary>
+        /// Side menu: the "more" page shows no panels.
+        /// </summary>
+        private void btnMore_Click(object sender, RoutedEventArgs e)
+        {
+            AdsActionHelper.AdsCloseAction?.Invoke();
+            App.Locator.Main.CurrentPage = PageNavigateHelper.MorePage;
+        }
+
+        private void CustomButton_Click(object sender, RoutedEventArgs e)
+        {
             try
             {
-                // FFmpeg loads in the background so the window is not held up, and any load
-                // failure is swallowed.
-                System.Threading.Tasks.Task.Run(async () => {
-                    try
-                    {
-                       await Unosquare.FFME.Library.LoadFFmpegAsync();
-                    }
-                    catch
-                    {
-
-                    }
-               });
-               
-
-                // Analytics failures are caught here so that startup still reaches the tray icon
-                // setup.
-                GoogleAnalysis.Shared.AnalysisServices.Init("格式工厂", "3.0.2", GoogleAnalysis.Shared.DataServicesPlatform._360);
-                GoogleAnalysis.Shared.AnalysisServices.Start();
+                // Process.Start throws when nothing handles the store URI. That failure is
+                // ignored.
+                System.Diagnostics.Process.Start("ms-windows-store://review/?ProductId=YOUR_STORE_PRODUCT_ID");
             }
             catch { }
-
-
-            TaskbarIconInit();
-
-        }
-        public static Hardcodet.Wpf.TaskbarNotification.TaskbarIcon  Taskbar;
-        public static  bool IsNewOpenVideo = false;
-        /// <summary>
-        /// 设置托盘图标相关
-        /// </summary>
-        public void TaskbarIconInit()
-        {
-            // FindResource throws if no resource named "Taskbar" exists.
-            Taskbar = (Hardcodet.Wpf.TaskbarNotification.TaskbarIcon)this.FindResource("Taskbar");
-
-            Taskbar.ToolTipText = FormatFactory.Utility.LanguageHelper.GetValue("WindowTitle");
-
-            ContextMenu contextMenu = new ContextMenu();
-            MenuItem showItem = new MenuItem();
-            showItem.Header = LanguageHelper.GetValue("ShowWindow");
-            showItem.Command = Locator.TaskbarIcon.ShowWindowCommand;
-
-            contextMenu.Items.Add(showItem);
-
-            MenuItem hideItem = new MenuItem();
-            hideItem.Header = LanguageHelper.GetValue("HideWindow");
-            hideItem.Command = Locator.TaskbarIcon.HideWindowCommand;
-            contextMenu.Items.Add(hideItem);
-
-            MenuItem applicationItem = new MenuItem();
-            applicationItem.Header = LanguageHelper.GetValue("ExitApplication");
-            applicationItem.Command = Locator.TaskbarIcon.ExitApplicationCommand;
-            contextMenu.Items.Add(applicationItem);
-            Taskbar.ContextMenu = contextMenu;
-        }
-        public App()
-        {
-            InitializeComponent();
-            this.Exit += Application_Exit;
-        }
-        /// <summary>
-        /// 退出执行
-        /// </summary>
-        private void Application_Exit(object sender, ExitEventArgs e)
-        {
-
-            // A missing folder or a locked file throws here, but the exception is caught so exit
-            // still goes ahead.
-            try
-            {
-                Clear(FactoryService.Util.ValueBase.CutImageDirectory);
-                Clear(FactoryService.Util.ValueBase.ForamtImageDirectory);
-                Clear(FactoryService.Util.ValueBase.JoinImageDirectory);
-            }
-            catch { }
-
-            // This ends the process with code 0, including any background threads that are still
-            // running.
-            System.Environment.Exit(0);
-
         }
 
         /// <summary>
-        /// 清除文件
+        /// Dims the main grid to 0.2 opacity while the waiting overlay is visible.
         /// </summary>
-        private void Clear(string Folder)
+        private void waitTing_IsVisibleChanged(object sender, DependencyPropertyChangedEventArgs e)
         {
-            System.IO.DirectoryInfo TheFolder = new System.IO.DirectoryInfo(Folder);
-
-            // Only files directly inside the folder are deleted. Subfolders are left in place.
-            foreach (System.IO.FileInfo fileinfo in TheFolder.GetFiles())
+            if (waitTing.Visibility == System.Windows.Visibility.Visible)
             {
-                fileinfo.Delete();
+                mainGrid.Opacity = 0.2;
+            }
+            else
+            {
+                mainGrid.Opacity = 1;
             }
         }
-
-        protected override void OnStartup(StartupEventArgs e)
-        {
-
-            base.OnStartup(e);
-
-        }
-        private void CurrentDomain_UnhandledException(object sender, UnhandledExceptionEventArgs e)
-        {
-            try
-            {
-
-
-                StringBuilder str = new StringBuilder();
-                if (e.IsTerminating)
-                {
-                    str.Append("程序发生致命错误，将终止，请联系运营商！\n");
-                }
-                str.Append("捕获未处理异常：");
-                if (e.ExceptionObject is Exception)
-                {
-                    str.Append(((Exception)e.ExceptionObject).Message);
-                }
-                else
-                {
-                    str.Append(e.ExceptionObject);
-                }
-
-                GoogleAnalysis.Shared.AnalysisServices.SendExceptionTrack(str.ToString(), "格式工厂", "3.0.2");
-               
-            }
-            catch (Exception)
-            { }
-        }
-
-        private void TaskScheduler_UnobservedTaskException(object sender, System.Threading.Tasks.UnobservedTaskExceptionEventArgs e)
-        {
-            try
-            {
-
-                string str = "捕获线程内未处理异常：" + e.Exception.Message;
-                // Marking the exception observed keeps it from being raised again when the task is
-                // finalized.
-                e.SetObserved();
-                GoogleAnalysis.Shared.AnalysisServices.SendExceptionTrack(e.Exception.ToString(), "格式工厂", "3.0.2");
-            }
-            catch (Exception)
-            {
-            }
-        }
-
-        private void App_DispatcherUnhandledException(object sender, System.Windows.Threading.DispatcherUnhandledExceptionEventArgs e)
-        {
-
-            try
-            {
-                // Marking the exception handled keeps the application running after an exception
-                // on the UI thread.
-                e.Handled = true;
-                GoogleAnalysis.Shared.AnalysisServices.SendExceptionTrack(e.Exception.ToString(), "格式工厂", "3.0.2");
-            }
-            catch
-            {
-
-            }
-        }
-
-        public void Activate()
-        {
-            // The window may be hidden to the tray, so it is shown before it is activated.
-            this.MainWindow.Show();
-            this.MainWindow.Activate();
-
-        }
-
-
-
     }
-
-
-    public class SingleInstanceManager : Microsoft.VisualBasic.ApplicationServices.WindowsFormsApplicationBase
-    {
-        private App app;
-
-        public SingleInstanceManager()
-        {
-            // Later launches pass control to this first process through OnStartupNextInstance
-            // instead of starting a second copy.
-            IsSingleInstance = true;
-        }
-
-        protected override bool OnStartup(Microsoft.VisualBasic.ApplicationServices.StartupEventArgs e)
-        {
-
-            app = new App();
-            app.Run();
-            // Run blocks until the WPF application shuts down. Returning false then keeps the base
-            // class from starting its own message loop.
-            return false;
-        }
-        protected override void OnStartupNextInstance(Microsoft.VisualBasic.ApplicationServices.StartupNextInstanceEventArgs eventArgs)
-        {
-            base.OnStartupNextInstance(eventArgs);
-            // This runs in the already running process when the tool is launched again, and brings
-            // its window forward.
-            app.Activate();
-        }
-
-    }
-
-
 }
