@@ -130,12 +130,12 @@ namespace FactoryControl
             _sliderRight.ApplyTemplate();
             _sliderActual.ApplyTemplate();
 
-            var track3 = _sliderActual.Template.FindName("PART_Track", _sliderActual) as Track;
-            var track = _sliderLeft.Template.FindName("PART_Track", _sliderLeft) as Track;
-            var track2 = _sliderRight.Template.FindName("PART_Track", _sliderRight) as Track;
-            thumbLeft = track.Thumb;
-            thumbRight = track2.Thumb;
-            thumbActual = track3.Thumb;
+            var trackActual = _sliderActual.Template.FindName("PART_Track", _sliderActual) as Track;
+            var trackLeft = _sliderLeft.Template.FindName("PART_Track", _sliderLeft) as Track;
+            var trackRight = _sliderRight.Template.FindName("PART_Track", _sliderRight) as Track;
+            thumbLeft = trackLeft.Thumb;
+            thumbRight = trackRight.Thumb;
+            thumbActual = trackActual.Thumb;
             _sliderLeft.ValueChanged += Slider_Increase_Mask_ValueChanged;
             _sliderRight.ValueChanged += Slider_Decrease_Mask_ValueChanged;
             _sliderActual.ValueChanged += Slider_Cursor_ValueChanged;
@@ -156,14 +156,14 @@ namespace FactoryControl
             // Pixels per unit across the width less 32 pixels of thumb margin. For a width of 232
             // and a range of 0 to 100 this is 2, so a StartValue of 10 gives 35 and an EndValue of
             // 90 gives 197.
-            var num = (ActualWidth - 32.0) / (Maximum - Minimum);
-            var num2 = num * StartValue + 15.0;
-            var num3 = num * EndValue + 17.0;
-            StartRect = new Rect(0.0, 0.0, num2,  ActualHeight);
-            EndRect = new Rect(num3, 0.0,  ActualWidth,  ActualHeight);
+            var pixelsPerUnit = (ActualWidth - 32.0) / (Maximum - Minimum);
+            var startPixel = pixelsPerUnit * StartValue + 15.0;
+            var endPixel = pixelsPerUnit * EndValue + 17.0;
+            StartRect = new Rect(0.0, 0.0, startPixel,  ActualHeight);
+            EndRect = new Rect(endPixel, 0.0,  ActualWidth,  ActualHeight);
             // The third Rect argument is the right edge in pixels, not a width. The rectangle's
             // width is therefore taken as Width minus Left, below.
-            ActualRect = new Rect(num2,  ActualHeight, num3,  ActualHeight);
+            ActualRect = new Rect(startPixel,  ActualHeight, endPixel,  ActualHeight);
             // SelectionValue is always written here as the span length, so values set on it from
             // outside are overwritten.
             SelectionValue = EndValue - StartValue;

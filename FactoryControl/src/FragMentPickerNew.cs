@@ -37,11 +37,10 @@ namespace FactoryControl
           DependencyProperty.Register("EndValue", typeof(double), typeof(FragMentPickerNew), new FrameworkPropertyMetadata(0.0, FrameworkPropertyMetadataOptions.BindsTwoWayByDefault));
 
         /// <summary>
-        /// Position inside the segment. The property name is used as it stands, so bindings must
-        /// spell it the same way.
+        /// Position inside the segment.
         /// </summary>
-        public static readonly DependencyProperty ActulaValueProperty =
-         DependencyProperty.Register("ActulaValue", typeof(double), typeof(FragMentPickerNew), new FrameworkPropertyMetadata(0.0, FrameworkPropertyMetadataOptions.BindsTwoWayByDefault));
+        public static readonly DependencyProperty ActualValueProperty =
+         DependencyProperty.Register("ActualValue", typeof(double), typeof(FragMentPickerNew), new FrameworkPropertyMetadata(0.0, FrameworkPropertyMetadataOptions.BindsTwoWayByDefault));
 
 
         static FragMentPickerNew()
@@ -73,10 +72,10 @@ namespace FactoryControl
         /// <summary>
         ///  实际值
         /// </summary>
-        public double ActulaValue
+        public double ActualValue
         {
-            get => (double)GetValue(ActulaValueProperty);
-            set => SetValue(ActulaValueProperty, value);
+            get => (double)GetValue(ActualValueProperty);
+            set => SetValue(ActualValueProperty, value);
         }
 
         /// <summary>
@@ -89,7 +88,7 @@ namespace FactoryControl
 
         private void FragMentPickerNew_Loaded(object sender, RoutedEventArgs e)
         {
-            AppleValuesChanges();
+            IsGapValid();
         }
 
         /// <summary>
@@ -98,10 +97,9 @@ namespace FactoryControl
         /// <param name="sizeInfo"></param>
         protected override void OnRenderSizeChanged(SizeChangedInfo sizeInfo)
         {
-            bool widthChanged = sizeInfo.WidthChanged;
-            if (widthChanged)
+            if (sizeInfo.WidthChanged)
             {
-                AppleValuesChanges();
+                IsGapValid();
             }
 
             base.OnRenderSizeChanged(sizeInfo);
@@ -111,7 +109,7 @@ namespace FactoryControl
         /// 检查两端滑块间距是否有效
         /// </summary>
         /// <returns></returns>
-        private bool AppleValuesChanges()
+        private bool IsGapValid()
         {
             // A Maximum of zero would mean dividing by zero below.
             if (Maximum == 0.0)
@@ -124,14 +122,14 @@ namespace FactoryControl
             {
                 return false;
             }
-            var num = _sliderLeft.Value;
-            var num2 = _sliderRight.Value;
-            var num3 = ActualWidth * (num / Maximum);
-            var num4 = ActualWidth * (num2 / Maximum);
+            var endValue = _sliderLeft.Value;
+            var beginValue = _sliderRight.Value;
+            var endPixel = ActualWidth * (endValue / Maximum);
+            var beginPixel = ActualWidth * (beginValue / Maximum);
             // SliderLeft holds the end and SliderRight the begin, so the gap is end minus begin.
-            var num5 = num3 - num4;
+            var gap = endPixel - beginPixel;
             // An end marker at zero also counts as invalid.
-            if (num3 == 0.0 || num5 <= 10.0)
+            if (endPixel == 0.0 || gap <= 10.0)
             {
                 return false;
             }
@@ -151,11 +149,11 @@ namespace FactoryControl
             _sliderLeft.ApplyTemplate();
             _sliderRight.ApplyTemplate();
 
-            var track = _sliderLeft.Template.FindName("PART_Track", _sliderLeft) as Track;
-            var track2 = _sliderRight.Template.FindName("PART_Track", _sliderRight) as Track;
+            var trackLeft = _sliderLeft.Template.FindName("PART_Track", _sliderLeft) as Track;
+            var trackRight = _sliderRight.Template.FindName("PART_Track", _sliderRight) as Track;
 
-            thumbLeft = track.Thumb;
-            thumbRight = track2.Thumb;
+            thumbLeft = trackLeft.Thumb;
+            thumbRight = trackRight.Thumb;
 
             _sliderLeft.ValueChanged += SliderLeft_ValueChanged;
             _sliderRight.ValueChanged += SliderRight_ValueChanged;
@@ -171,7 +169,7 @@ namespace FactoryControl
 
         }
 
-        private bool IsMouseDowm = false;
+        private bool IsMouseDown = false;
 
         /// <summary>
         /// 重载鼠标左键不松开状态
@@ -179,22 +177,22 @@ namespace FactoryControl
         /// <param name="e"></param>
         protected override void OnPreviewMouseLeftButtonDown(MouseButtonEventArgs e)
         {
-            IsMouseDowm = true;
+            IsMouseDown = true;
 
             base.OnPreviewMouseLeftButtonDown(e);
         }
 
         protected override void OnPreviewMouseLeftButtonUp(MouseButtonEventArgs e)
         {
-            IsMouseDowm =  false;
+            IsMouseDown =  false;
             base.OnPreviewMouseLeftButtonUp(e);
         }
 
         protected override void OnMouseMove(MouseEventArgs e)
         {
             // The button may have been released outside the control, where no up event reaches it.
-            IsMouseDowm &= e.LeftButton == MouseButtonState.Pressed;
-            if (IsMouseDowm)
+            IsMouseDown &= e.LeftButton == MouseButtonState.Pressed;
+            if (IsMouseDown)
             {
                 var p = e.GetPosition(this);
                 // Maps the pointer x onto 0 to Maximum and assumes Minimum is 0. For a width of
@@ -244,7 +242,7 @@ namespace FactoryControl
                 SetCurrentValue(ValueProperty, BeginValue);
             }
             // Stops the drag on this thumb when the markers come within 10 pixels of each other.
-            if (!AppleValuesChanges())
+            if (!IsGapValid())
             {
                 if (thumbRight != null)
                 {
@@ -276,16 +274,16 @@ namespace FactoryControl
             {
                 SetCurrentValue(ValueProperty, EndValue);
             }
-            if (!AppleValuesChanges())
+            if (!IsGapValid())
             {
                 if (thumbLeft != null)
                 {
                     thumbLeft.CancelDrag();
                 }
             }
-            // This left-hand handler raises the event registered as SliderRigth_ValueChangedEvent,
+            // This left-hand handler raises the event registered as SliderRight_ValueChangedEvent,
             // so subscribers to CustomSliderRight_ValueChanged hear about SliderLeft changes.
-            RoutedEventArgs newEventArgs = new RoutedEventArgs(SliderRigth_ValueChangedEvent, this);
+            RoutedEventArgs newEventArgs = new RoutedEventArgs(SliderRight_ValueChangedEvent, this);
             RaiseEvent(newEventArgs);
         }
 
@@ -306,8 +304,8 @@ namespace FactoryControl
 
 
         //// 定义一个路由事件
-        public static readonly RoutedEvent SliderRigth_ValueChangedEvent = EventManager.RegisterRoutedEvent(
-            "SliderRigth_ValueChangedEvent",//路由事件的名字
+        public static readonly RoutedEvent SliderRight_ValueChangedEvent = EventManager.RegisterRoutedEvent(
+            "SliderRight_ValueChangedEvent",//路由事件的名字
             RoutingStrategy.Bubble,//路由的机制：冒泡
             typeof(RoutedPropertyChangedEventArgs<double>),
             typeof(FragMentPickerNew)
@@ -316,8 +314,8 @@ namespace FactoryControl
         // CLR事件包装器，对应路由事件
         public event RoutedEventHandler CustomSliderRight_ValueChanged
         {
-            add { this.AddHandler(SliderRigth_ValueChangedEvent, value); }
-            remove { this.RemoveHandler(SliderRigth_ValueChangedEvent, value); }
+            add { this.AddHandler(SliderRight_ValueChangedEvent, value); }
+            remove { this.RemoveHandler(SliderRight_ValueChangedEvent, value); }
         }
     }
 }
