@@ -146,7 +146,7 @@ namespace Format
             try
             {
                 Clear(FactoryService.Util.ValueBase.CutImageDirectory);
-                Clear(FactoryService.Util.ValueBase.ForamtImageDirectory);
+                Clear(FactoryService.Util.ValueBase.FormatImageDirectory);
                 Clear(FactoryService.Util.ValueBase.JoinImageDirectory);
             }
             catch { }

@@ -87,7 +87,7 @@ namespace FactoryTests
         {
             WindowsThumbnailProvider.BitmapToBitmapImage(clips.Make("thumb.mp4", 1, "320x240", false), 256, 144, ThumbnailOptions.None, out string source);
             Assert.True(new FileInfo(source).Length > 0);
-            Assert.Equal(ValueBase.ForamtImageDirectory, Path.GetDirectoryName(source));
+            Assert.Equal(ValueBase.FormatImageDirectory, Path.GetDirectoryName(source));
             File.Delete(source);
         }
 

@@ -7,7 +7,7 @@ namespace FactoryService.Helper
         /// <summary>
         /// Shows the file selected in its folder in the Windows shell.
         /// </summary>
-        public static void OpenCommandFileExcuted(string path)
+        public static void OpenCommandFileExecuted(string path)
         {
             Process process = new Process()
             {

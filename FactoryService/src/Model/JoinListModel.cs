@@ -14,7 +14,7 @@ namespace FactoryModel.Model
         private TimeSpan duration;
         private double percent;
         private bool hasAudio;
-        private string foramt;
+        private string format;
         private string codeStyle;
         private string imageSource;
         private DateTime createTime;
@@ -34,7 +34,7 @@ namespace FactoryModel.Model
         /// <summary>
         /// Container format as ffmpeg names it, such as "mov".
         /// </summary>
-        public string Foramt { get => foramt; set => Set(ref foramt, value); }
+        public string Format { get => format; set => Set(ref format, value); }
         /// <summary>
         /// Video codec, such as "h264".
         /// </summary>

@@ -19,7 +19,7 @@ namespace FactoryModel.Model
         private string rate;
         private bool enable = true;
         private bool canFormat = true;
-        private bool isFormated;
+        private bool isFormatted;
         private double progress;
         private string savedFileSource;
         private bool isSelected;
@@ -41,7 +41,7 @@ namespace FactoryModel.Model
         public string Rate { get => rate; set => Set(ref rate, value); }
         public bool Enable { get => enable; set => Set(ref enable, value); }
         public bool CanFormat { get => canFormat; set => Set(ref canFormat, value); }
-        public bool IsFormated { get => isFormated; set => Set(ref isFormated, value); }
+        public bool IsFormatted { get => isFormatted; set => Set(ref isFormatted, value); }
         public double Progress { get => progress; set => Set(ref progress, value); }
         public string SavedFileSource { get => savedFileSource; set => Set(ref savedFileSource, value); }
         public bool IsSelected { get => isSelected; set => Set(ref isSelected, value); }

@@ -13,10 +13,10 @@ namespace FactoryService.Util
         private static readonly string VideoRoot = Path.Combine(Environment.GetFolderPath(Environment.SpecialFolder.MyVideos), "Format");
 
         public static readonly string CutImageDirectory = Path.Combine(ImageRoot, "CutImage");
-        public static readonly string ForamtImageDirectory = Path.Combine(ImageRoot, "FormatImage");
+        public static readonly string FormatImageDirectory = Path.Combine(ImageRoot, "FormatImage");
         public static readonly string JoinImageDirectory = Path.Combine(ImageRoot, "JoinImage");
         public static readonly string CutVideoDirectory = Path.Combine(VideoRoot, "Cut");
-        public static readonly string ForamtVideoDirectory = Path.Combine(VideoRoot, "Format");
+        public static readonly string FormatVideoDirectory = Path.Combine(VideoRoot, "Format");
         public static readonly string JoinVideoDirectory = Path.Combine(VideoRoot, "Join");
 
         /// <summary>
@@ -24,7 +24,7 @@ namespace FactoryService.Util
         /// </summary>
         public static void LoadData()
         {
-            foreach (var folder in new[] { CutImageDirectory, ForamtImageDirectory, JoinImageDirectory, CutVideoDirectory, ForamtVideoDirectory, JoinVideoDirectory })
+            foreach (var folder in new[] { CutImageDirectory, FormatImageDirectory, JoinImageDirectory, CutVideoDirectory, FormatVideoDirectory, JoinVideoDirectory })
             {
                 Directory.CreateDirectory(folder);
             }

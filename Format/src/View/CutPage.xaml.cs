@@ -28,7 +28,7 @@ namespace Format.View
 
         /// <summary>
         /// The first Loaded adds the player to CutPageGrid and hands it to
-        /// MediaMentCollection.CutMediaElement, which other code uses to reach the player. Later
+        /// MediaElementCollection.CutMediaElement, which other code uses to reach the player. Later
         /// Loaded events, when the page is shown again, keep that player.
         /// </summary>
         private void CutPage_Loaded(object sender, RoutedEventArgs e)
@@ -44,7 +44,7 @@ namespace Format.View
             Media.LoadedBehavior = Unosquare.FFME.Common.MediaPlaybackState.Play;
             this.CutPageGrid.Children.Add(Media);
 
-            MediaMentCollection.CutMediaElement = Media;
+            MediaElementCollection.CutMediaElement = Media;
 
         }
 

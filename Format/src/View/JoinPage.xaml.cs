@@ -25,7 +25,7 @@ namespace Format.View
 
         /// <summary>
         /// The first Loaded adds the player to JoinPageGrid and hands it to
-        /// MediaMentCollection.JoinMediaElement, which other code uses to reach it. Later Loaded
+        /// MediaElementCollection.JoinMediaElement, which other code uses to reach it. Later Loaded
         /// events, when the page is shown again, keep that player.
         /// </summary>
         private void JoinPage_Loaded(object sender, RoutedEventArgs e)
@@ -41,7 +41,7 @@ namespace Format.View
             Media.LoadedBehavior = Unosquare.FFME.Common.MediaPlaybackState.Play;
             this.JoinPageGrid.Children.Add(Media);
 
-            MediaMentCollection.JoinMediaElement = Media;
+            MediaElementCollection.JoinMediaElement = Media;
         }
         Unosquare.FFME.MediaElement Media;
 
@@ -55,7 +55,7 @@ namespace Format.View
 
         private void Close_Click(object sender, RoutedEventArgs e)
         {
-            App.Locator.JoinListPanel.CloseCommandExcuted();
+            App.Locator.JoinListPanel.CloseCommandExecuted();
         }
     }
 }

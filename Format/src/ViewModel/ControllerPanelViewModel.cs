@@ -54,19 +54,19 @@ namespace Format.ViewModel
 
         public ControllerPanelViewModel()
         {
-            PlayCommand = new RelayCommand(PlayCommandExcuted);
-            PauseCommand = new RelayCommand(PauseCommandExcuted);
-            StopCommand = new RelayCommand(StopCommandExcuted);
-            ToggleFullscreenCommand = new RelayCommand(ToggleFullscreenCommandExcuted);
-            StartCutCommand = new RelayCommand(StartCutCommandExcuted);
-            CloseCommand = new RelayCommand(CloseCommandExcuted);
-            PreStartCommand = new RelayCommand(PreStartCommandExcuted);
-            ConfirmCommand = new RelayCommand(ConfirmCommandExcuted);
-            CancelCommand = new RelayCommand(CancelCommandExcuted);
-            OpenFolderCommand = new RelayCommand(OpenFolderCommandExcuted);
+            PlayCommand = new RelayCommand(PlayCommandExecuted);
+            PauseCommand = new RelayCommand(PauseCommandExecuted);
+            StopCommand = new RelayCommand(StopCommandExecuted);
+            ToggleFullscreenCommand = new RelayCommand(ToggleFullscreenCommandExecuted);
+            StartCutCommand = new RelayCommand(StartCutCommandExecuted);
+            CloseCommand = new RelayCommand(CloseCommandExecuted);
+            PreStartCommand = new RelayCommand(PreStartCommandExecuted);
+            ConfirmCommand = new RelayCommand(ConfirmCommandExecuted);
+            CancelCommand = new RelayCommand(CancelCommandExecuted);
+            OpenFolderCommand = new RelayCommand(OpenFolderCommandExecuted);
         }
 
-        private void OpenFolderCommandExcuted()
+        private void OpenFolderCommandExecuted()
         {
             CommonOpenFileDialog dialog = new CommonOpenFileDialog();
             dialog.IsFolderPicker = true;
@@ -76,12 +76,12 @@ namespace Format.ViewModel
             }
         }
 
-        private void CancelCommandExcuted()
+        private void CancelCommandExecuted()
         {
             DialogHost.CloseDialogCommand.Execute(null, null);
         }
 
-        private void ConfirmCommandExcuted()
+        private void ConfirmCommandExecuted()
         {
             DialogHost.CloseDialogCommand.Execute(null, null);
             VideoJoinProgress videoJoinProgress = new VideoJoinProgress();
@@ -127,7 +127,7 @@ namespace Format.ViewModel
                     {
                         videoJoinProgress.Close();
                         DialogHost.CloseDialogCommand.Execute(null, videoJoinProgress);
-                        ProcessHelper.OpenCommandFileExcuted(outFileName);
+                        ProcessHelper.OpenCommandFileExecuted(outFileName);
                     });
                 });
                 CmdVideoCutHelper helper = new CmdVideoCutHelper(App.Locator.PlayListPanel.CurrentVideoCutModel, null);
@@ -145,15 +145,15 @@ namespace Format.ViewModel
             });
         }
 
-        private async void PreStartCommandExcuted()
+        private async void PreStartCommandExecuted()
         {
             // This previews the range from its start point.
             CurrentPosition = TimeSpan.FromSeconds(BeginValue);
-            await MediaMentCollection.CutMediaElement.Seek(CurrentPosition);
-            await MediaMentCollection.CutMediaElement.Play();
+            await MediaElementCollection.CutMediaElement.Seek(CurrentPosition);
+            await MediaElementCollection.CutMediaElement.Play();
         }
 
-        private void StartCutCommandExcuted()
+        private void StartCutCommandExecuted()
         {
             // The extension is stripped and "_cut" is appended, so "clip.mp4" gives "clip_cut". A
             // title with no '.' is kept whole.
@@ -163,7 +163,7 @@ namespace Format.ViewModel
             DialogHost.Show(view, "RootDialog", RootDialog.ClosingEventHandler);
         }
 
-        private void ToggleFullscreenCommandExcuted()
+        private void ToggleFullscreenCommandExecuted()
         {
             var window = Application.Current.MainWindow;
             if (window.WindowState == WindowState.Maximized)
@@ -181,19 +181,19 @@ namespace Format.ViewModel
             }
         }
 
-        private async void PauseCommandExcuted()
+        private async void PauseCommandExecuted()
         {
             this.PlayButtonVisibility = false;
             this.PauseButtonVisibility = true;
-            Unosquare.FFME.MediaElement media = MediaMentCollection.CutMediaElement;
+            Unosquare.FFME.MediaElement media = MediaElementCollection.CutMediaElement;
             await media.Pause();
         }
 
-        private async void StopCommandExcuted()
+        private async void StopCommandExecuted()
         {
             this.PlayButtonVisibility = false;
             this.PauseButtonVisibility = true;
-            Unosquare.FFME.MediaElement media = MediaMentCollection.CutMediaElement;
+            Unosquare.FFME.MediaElement media = MediaElementCollection.CutMediaElement;
             await media.Stop();
             // After stopping, the position goes back to the range start rather than the start of
             // the file.
@@ -201,9 +201,9 @@ namespace Format.ViewModel
             await media.Seek(CurrentPosition);
         }
 
-        private async void PlayCommandExcuted()
+        private async void PlayCommandExecuted()
         {
-            var media = MediaMentCollection.CutMediaElement;
+            var media = MediaElementCollection.CutMediaElement;
             this.PlayButtonVisibility = true;
             this.PauseButtonVisibility = false;
             if (media.MediaState == MediaPlaybackState.Stop)
@@ -220,9 +220,9 @@ namespace Format.ViewModel
             await media.Play();
         }
 
-        public void CloseCommandExcuted()
+        public void CloseCommandExecuted()
         {
-            Unosquare.FFME.MediaElement media = MediaMentCollection.CutMediaElement;
+            Unosquare.FFME.MediaElement media = MediaElementCollection.CutMediaElement;
             // The async lambda runs as an async void Action. Invoke returns at the first await,
             // and the flags below are set only after Close completes.
             Application.Current.Dispatcher.Invoke(new Action(async () =>
@@ -245,7 +245,7 @@ namespace Format.ViewModel
             }));
         }
 
-        internal void MediaOpended(object sender, MediaOpenedEventArgs e)
+        internal void MediaOpened(object sender, MediaOpenedEventArgs e)
         {
             Unosquare.FFME.MediaElement media = sender as Unosquare.FFME.MediaElement;
             StopButtonVisibility = true;
@@ -267,7 +267,7 @@ namespace Format.ViewModel
 
         private async void Media_PositionChanged(object sender, PositionChangedEventArgs e)
         {
-            Unosquare.FFME.MediaElement media = MediaMentCollection.CutMediaElement;
+            Unosquare.FFME.MediaElement media = MediaElementCollection.CutMediaElement;
             // This keeps playback inside the chosen range. Past the end it seeks back to the start
             // and stops, so the next Play begins at BeginValue. Before the start it jumps forward
             // to BeginValue.
@@ -319,7 +319,7 @@ namespace Format.ViewModel
                 App.Locator.IsPlaylistPanelOpen = false;
                 this.PlayButtonVisibility = false;
                 this.PauseButtonVisibility = true;
-                // A black background is shown while playing. CloseCommandExcuted sets it back to
+                // A black background is shown while playing. CloseCommandExecuted sets it back to
                 // white.
                 media.Background = new SolidColorBrush(Colors.Black);
                 App.Locator.Main.IsWaiting = false;

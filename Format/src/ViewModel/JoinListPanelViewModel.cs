@@ -121,14 +121,14 @@ namespace Format.ViewModel
             get { return isJoinListPanelOpen; }
             set { Set(ref isJoinListPanelOpen, value); }
         }
-        private bool isShowControOpen = false;
+        private bool isShowControlOpen = false;
         /// <summary>
         /// 底部控制的视频是否显示（显示则外面视频列表key 隐藏）
         /// </summary>
-        public bool IsShowControOpen
+        public bool IsShowControlOpen
         {
-            get { return isShowControOpen; }
-            set { Set(ref isShowControOpen, value); }
+            get { return isShowControlOpen; }
+            set { Set(ref isShowControlOpen, value); }
         }
         private MediaElement m_JoinMediaElement;
         /// <summary>
@@ -230,15 +230,15 @@ namespace Format.ViewModel
         private Stopwatch watch = new Stopwatch();
         public JoinListPanelViewModel()
         {
-            AddVideoCommand = new RelayCommand(AddVideoCommandExcuted);
-            RemovePlaylistItemCommand = new RelayCommand<JoinListModel>(RemovePlaylistItemCommandExcuted);
-            OpenCommand = new RelayCommand<JoinListModel>(OpenCommandExcuted);
-            RemoveAllCommand = new RelayCommand(RemoveAllCommandExcuted);
+            AddVideoCommand = new RelayCommand(AddVideoCommandExecuted);
+            RemovePlaylistItemCommand = new RelayCommand<JoinListModel>(RemovePlaylistItemCommandExecuted);
+            OpenCommand = new RelayCommand<JoinListModel>(OpenCommandExecuted);
+            RemoveAllCommand = new RelayCommand(RemoveAllCommandExecuted);
 
-            PlayCommand = new RelayCommand(PlayCommandExcuted);
-            PauseCommand = new RelayCommand(PauseCommandExcuted);
-            PreStartCommand = new RelayCommand(PreStartCommandExcuted);
-            SaveJoinCommand = new RelayCommand(SaveJoinCommandExcuted);
+            PlayCommand = new RelayCommand(PlayCommandExecuted);
+            PauseCommand = new RelayCommand(PauseCommandExecuted);
+            PreStartCommand = new RelayCommand(PreStartCommandExecuted);
+            SaveJoinCommand = new RelayCommand(SaveJoinCommandExecuted);
             Messenger.Default.Register<double>(this, MessengerHelper.JoinListResetPlay, JoinListResetPlay);
             Messenger.Default.Register<double>(this, MessengerHelper.JoinListResetPause, JoinListResetPause);
 
@@ -273,13 +273,13 @@ namespace Format.ViewModel
                 }
             }
 
-            // A different index closes the player and reopens through MediamentHelper before
+            // A different index closes the player and reopens through MediaElementHelper before
             // seeking. The same index only pauses in place.
             if (id != CurrentJoinListModel.Id)
             {
                 await JoinMediaElement.Close();
                 CurrentJoinListModel = JoinListModels[id];
-                MediamentHelper.PlayCommand(JoinMediaElement, CurrentJoinListModel.FileSource);
+                MediaElementHelper.PlayCommand(JoinMediaElement, CurrentJoinListModel.FileSource);
             }
             else
             {
@@ -323,7 +323,7 @@ namespace Format.ViewModel
                 JoinMediaElement.Background = new SolidColorBrush(Colors.Black);
                 // The bottom controls show only when the list has items. IsWaiting, set while
                 // files load, is cleared here once playback actually starts.
-                IsShowControOpen = joinListModels.Count > 0 ? true : false;
+                IsShowControlOpen = joinListModels.Count > 0 ? true : false;
                 IsJoinListPanelOpen = false;
                 App.Locator.Main.IsWaiting = false;
                 customMediaElementState = CustomMediaElementState.Playing;
@@ -389,7 +389,7 @@ namespace Format.ViewModel
             }
         }
 
-        internal async void CloseCommandExcuted()
+        internal async void CloseCommandExecuted()
         {
             await JoinMediaElement.Close();
             App.Current.Dispatcher.Invoke(async () =>
@@ -403,14 +403,14 @@ namespace Format.ViewModel
                         await JoinMediaElement.Stop();
                     }
                 }
-                IsShowControOpen = false;
+                IsShowControlOpen = false;
             });
         }
 
         /// <summary>
         /// 确认保存
         /// </summary>
-        private void SaveJoinCommandExcuted()
+        private void SaveJoinCommandExecuted()
         {
             // Joins longer than 180 seconds in total ask for confirmation first. A false or null
             // dialog result cancels the save.
@@ -494,26 +494,26 @@ namespace Format.ViewModel
             }
         }
 
-        private void PreStartCommandExcuted()
+        private void PreStartCommandExecuted()
         {
             // Restarts the preview from the first clip. An empty list throws here.
             CurrentJoinListModel = JoinListModels[0];
-            MediamentHelper.PlayCommand(JoinMediaElement, CurrentJoinListModel.FileSource);
+            MediaElementHelper.PlayCommand(JoinMediaElement, CurrentJoinListModel.FileSource);
         }
 
-        private async void PauseCommandExcuted()
+        private async void PauseCommandExecuted()
         {
 
             await JoinMediaElement.Pause();
         }
 
-        private async void PlayCommandExcuted()
+        private async void PlayCommandExecuted()
         {
             // If the loaded source is not the selected item, playback restarts from the first
             // clip.
             if (JoinMediaElement.IsOpen && JoinListModels.Count > 0 && JoinMediaElement.Source.OriginalString != currentJoinListModel.FileSource)
             {
-                MediamentHelper.PlayCommand(JoinMediaElement, JoinListModels[0].FileSource);
+                MediaElementHelper.PlayCommand(JoinMediaElement, JoinListModels[0].FileSource);
             }
             else
             {
@@ -549,13 +549,13 @@ namespace Format.ViewModel
             }
         }
 
-        private void OpenCommandExcuted(JoinListModel obj)
+        private void OpenCommandExecuted(JoinListModel obj)
         {
             CurrentJoinListModel = obj;
-            MediamentHelper.PlayCommand(JoinMediaElement, obj.FileSource);
+            MediaElementHelper.PlayCommand(JoinMediaElement, obj.FileSource);
         }
 
-        private void RemoveAllCommandExcuted()
+        private void RemoveAllCommandExecuted()
         {
             JoinListModels.Clear();
             AllVideoJoinModels.Clear();
@@ -564,7 +564,7 @@ namespace Format.ViewModel
             Reset();
         }
 
-        private async void RemovePlaylistItemCommandExcuted(JoinListModel model)
+        private async void RemovePlaylistItemCommandExecuted(JoinListModel model)
         {
             // The player is closed before the item leaves the list.
             await JoinMediaElement.Close();
@@ -582,15 +582,15 @@ namespace Format.ViewModel
                 joinListModels[i].Id = i;
             }
 
-            IsShowControOpen = joinListModels.Count > 0 ? true : false;
-            if (!isShowControOpen)
+            IsShowControlOpen = joinListModels.Count > 0 ? true : false;
+            if (!isShowControlOpen)
             {
                 // An empty list hides the controls and closes the player.
                 Reset();
             }
         }
 
-        private void AddVideoCommandExcuted()
+        private void AddVideoCommandExecuted()
         {
             OpenFileDialog dialog = new OpenFileDialog();
             dialog.Filter = "视频文件|*.mp3;*.mp4;*.wma;*.aac;*.midi;*.wav;*.avi;*.mkv";
@@ -627,10 +627,10 @@ namespace Format.ViewModel
                         JoinListModels[i].Percent = total;
                         JoinListModels[i].Id = i;
                     }
-                    IsShowControOpen = joinListModels.Count > 0 ? true : false;
+                    IsShowControlOpen = joinListModels.Count > 0 ? true : false;
                     App.Current.Dispatcher.Invoke(() =>
                     {
-                        if (isShowControOpen)
+                        if (isShowControlOpen)
                         {
                             if (JoinMediaElement.IsOpen)
                             {
@@ -649,7 +649,7 @@ namespace Format.ViewModel
                                 {
                                     CurrentJoinListModel = JoinListModels[0];
                                 }
-                                MediamentHelper.PlayCommand(JoinMediaElement, CurrentJoinListModel.FileSource);
+                                MediaElementHelper.PlayCommand(JoinMediaElement, CurrentJoinListModel.FileSource);
                             }
 
                             IsJoinListPanelOpen = false;
@@ -682,7 +682,7 @@ namespace Format.ViewModel
             bool hasaudio = FactoryService.Util.VideoCmdHelper.GetVideoAllDuration(model.FileSource, ref time, ref rate, ref other, ref format, ref codeStyle, ref formatRate);
 
             model.HasAudio = hasaudio;
-            model.Foramt = format;
+            model.Format = format;
             model.Duration = time;
             model.CodeStyle = codeStyle;
             if (time == TimeSpan.Zero)
@@ -698,7 +698,7 @@ namespace Format.ViewModel
                 });
                 return false;
             }
-            // The total grows only for accepted clips, so RemovePlaylistItemCommandExcuted can
+            // The total grows only for accepted clips, so RemovePlaylistItemCommandExecuted can
             // subtract the same duration back.
             AllDuration += time;
             // Thumbnail box is 16:9 from the width: 256 x 144.
@@ -728,7 +728,7 @@ namespace Format.ViewModel
         private async void Reset()
         {
 
-            IsShowControOpen = false;
+            IsShowControlOpen = false;
             await JoinMediaElement.Close();
             JoinMediaElement.Background = new SolidColorBrush(Colors.White);
         }
@@ -767,7 +767,7 @@ namespace Format.ViewModel
             if (JoinListModels.Count > (CurrentJoinListModel.Id + 1))
             {
 
-                MediamentHelper.PlayCommand(JoinMediaElement, JoinListModels[CurrentJoinListModel.Id + 1].FileSource);
+                MediaElementHelper.PlayCommand(JoinMediaElement, JoinListModels[CurrentJoinListModel.Id + 1].FileSource);
                 CurrentJoinListModel = JoinListModels[CurrentJoinListModel.Id + 1];
             }
         }

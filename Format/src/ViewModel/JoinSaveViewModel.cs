@@ -23,8 +23,8 @@ namespace Format.ViewModel
 
         public JoinSaveViewModel()
         {
-            ConfirmCommand = new RelayCommand(ConfirmCommandExcuted);
-            OpenFolderCommand = new RelayCommand(OpenFolderCommandExcuted);
+            ConfirmCommand = new RelayCommand(ConfirmCommandExecuted);
+            OpenFolderCommand = new RelayCommand(OpenFolderCommandExecuted);
         }
 
         public RelayCommand ConfirmCommand { get; private set; }
@@ -67,7 +67,7 @@ namespace Format.ViewModel
             set => Set(ref height, value);
         }
 
-        private void OpenFolderCommandExcuted()
+        private void OpenFolderCommandExecuted()
         {
             CommonOpenFileDialog dialog = new CommonOpenFileDialog();
             dialog.IsFolderPicker = true;
@@ -81,7 +81,7 @@ namespace Format.ViewModel
         /// Closes the dialog, shows SaveWindow and joins the listed clips off the UI thread; the
         /// written file is then shown in the shell.
         /// </summary>
-        private void ConfirmCommandExcuted()
+        private void ConfirmCommandExecuted()
         {
             DialogHost.CloseDialogCommand.Execute(null, null);
             var models = App.Locator.JoinListPanel.JoinListModels.ToList();
@@ -107,7 +107,7 @@ namespace Format.ViewModel
                     Application.Current.Dispatcher.Invoke(() =>
                     {
                         saveWindow.Close();
-                        ProcessHelper.OpenCommandFileExcuted(outFileName);
+                        ProcessHelper.OpenCommandFileExecuted(outFileName);
                     });
                 }
             });

@@ -31,17 +31,17 @@ namespace Format.ViewModel
 
         public PlayListPanelViewModel()
         {
-            RemovePlaylistItemCommand = new RelayCommand<VideoCutModel>(RemoveVideoCutModelCommandExcuted, false);
-            OpenCommand = new RelayCommand<VideoCutModel>(OpenCommandExcuted, false);
-            AddVideoCommand = new RelayCommand(AddVideoCommandExcuted, false);
-            RemoveAllCommand = new RelayCommand(RemoveAllCommandExcuted, false);
+            RemovePlaylistItemCommand = new RelayCommand<VideoCutModel>(RemoveVideoCutModelCommandExecuted, false);
+            OpenCommand = new RelayCommand<VideoCutModel>(OpenCommandExecuted, false);
+            AddVideoCommand = new RelayCommand(AddVideoCommandExecuted, false);
+            RemoveAllCommand = new RelayCommand(RemoveAllCommandExecuted, false);
         }
 
         /// <summary>
         /// Playback is closed and awaited before the lists are cleared, so the player is not left
         /// open on an item that is no longer listed.
         /// </summary>
-        private async void RemoveAllCommandExcuted()
+        private async void RemoveAllCommandExecuted()
         {
             await MediaElement.Close();
             App.Locator.ControllerPanel.IsMediaOpen = false;
@@ -55,7 +55,7 @@ namespace Format.ViewModel
         /// Probes the picked files on a worker thread, adds the readable ones to the playlist and
         /// starts playback if nothing is open yet.
         /// </summary>
-        private void AddVideoCommandExcuted()
+        private void AddVideoCommandExecuted()
         {
             OpenFileDialog dialog = new OpenFileDialog();
             dialog.Multiselect = true;
@@ -107,7 +107,7 @@ namespace Format.ViewModel
                             {
                                 CurrentVideoCutModel = AllVideoCutModels[0];
                             }
-                            Format.Utility.MediamentHelper.PlayCommand(mediaelement, CurrentVideoCutModel.MediaSource);
+                            Format.Utility.MediaElementHelper.PlayCommand(mediaelement, CurrentVideoCutModel.MediaSource);
                             if (actualModels.Count == 0)
                             {
                                 App.Locator.Main.IsWaiting = false;
@@ -170,17 +170,17 @@ namespace Format.ViewModel
             return true;
         }
 
-        private async void OpenCommandExcuted(VideoCutModel obj)
+        private async void OpenCommandExecuted(VideoCutModel obj)
         {
             CurrentVideoCutModel = obj;
-            Format.Utility.MediamentHelper.PlayCommand(App.Locator.PlayListPanel.MediaElement, obj.MediaSource);
+            Format.Utility.MediaElementHelper.PlayCommand(App.Locator.PlayListPanel.MediaElement, obj.MediaSource);
         }
 
         /// <summary>
         /// If the removed item is the one playing, playback is closed. Otherwise the open state is
         /// kept only while the player is open and another item will remain.
         /// </summary>
-        private async void RemoveVideoCutModelCommandExcuted(VideoCutModel obj)
+        private async void RemoveVideoCutModelCommandExecuted(VideoCutModel obj)
         {
             if (obj == CurrentVideoCutModel )
             {

@@ -10,15 +10,15 @@ namespace Format.ViewModel
         public RelayCommand ExitApplicationCommand { get; private set; }
         public TaskbarIconViewModel()
         {
-            ShowWindowCommand = new RelayCommand(ShowWindowCommandExcuted, false);
-            ExitApplicationCommand = new RelayCommand(ExitApplicationCommandExcuted, false);
-            HideWindowCommand = new RelayCommand(HideWindowCommandExcuted, false);
+            ShowWindowCommand = new RelayCommand(ShowWindowCommandExecuted, false);
+            ExitApplicationCommand = new RelayCommand(ExitApplicationCommandExecuted, false);
+            HideWindowCommand = new RelayCommand(HideWindowCommandExecuted, false);
         }
 
         /// <summary>
         /// Hiding only makes the window invisible. The tray icon can show it again.
         /// </summary>
-        private void HideWindowCommandExcuted()
+        private void HideWindowCommandExecuted()
         {
             if (Application.Current.MainWindow != null)
             {
@@ -26,7 +26,7 @@ namespace Format.ViewModel
             }
         }
 
-        private void ExitApplicationCommandExcuted()
+        private void ExitApplicationCommandExecuted()
         {
             Application.Current.Shutdown();
         }
@@ -34,7 +34,7 @@ namespace Format.ViewModel
         /// <summary>
         /// If there is no main window, a new one is created before it is shown.
         /// </summary>
-        private void ShowWindowCommandExcuted()
+        private void ShowWindowCommandExecuted()
         {
             if (Application.Current.MainWindow == null)
             {

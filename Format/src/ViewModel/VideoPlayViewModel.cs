@@ -17,10 +17,10 @@ namespace Format.ViewModel
         public VideoPlayViewModel(MediaElement media)
         {
             MediaElement = media;
-            PlayCommand = new RelayCommand(PlayCommandExcuted,false);
-            PauseCommand = new RelayCommand(PauseCommandExcuted, false);
-            ForewardCommand = new RelayCommand(ForewardCommandExcuted, false);
-            BackCommand = new RelayCommand(BackCommandExcuted, false);
+            PlayCommand = new RelayCommand(PlayCommandExecuted,false);
+            PauseCommand = new RelayCommand(PauseCommandExecuted, false);
+            ForwardCommand = new RelayCommand(ForwardCommandExecuted, false);
+            BackCommand = new RelayCommand(BackCommandExecuted, false);
             media.MediaStateChanged += Media_MediaStateChanged;
             media.PositionChanged += Media_PositionChanged;
         }
@@ -50,7 +50,7 @@ namespace Format.ViewModel
         /// Skips 10 s later, clamped to the end. At 55 s of 60 s it seeks to 60 s. NaturalDuration
         /// must have a value, or .Value throws.
         /// </summary>
-        private async void ForewardCommandExcuted()
+        private async void ForwardCommandExecuted()
         {
             if (MediaElement.Position + TimeSpan.FromSeconds(10) > MediaElement.NaturalDuration.Value)
             {
@@ -70,7 +70,7 @@ namespace Format.ViewModel
         /// <summary>
         /// Skips 30 s earlier, clamped to zero. From 20 s it seeks to 0, and from 45 s to 15 s.
         /// </summary>
-        private async void BackCommandExcuted()
+        private async void BackCommandExecuted()
         {
 
             if ((MediaElement.Position - TimeSpan.FromSeconds(30)).TotalSeconds < 0)
@@ -91,13 +91,13 @@ namespace Format.ViewModel
         /// These handlers are async void, so an exception from the media calls is not returned to
         /// the command caller.
         /// </summary>
-        private async void PauseCommandExcuted()
+        private async void PauseCommandExecuted()
         {
             await MediaElement.Pause();
             IsPlay = false;
         }
 
-        private async void PlayCommandExcuted()
+        private async void PlayCommandExecuted()
         {
 
             await MediaElement.Play();
@@ -121,7 +121,7 @@ namespace Format.ViewModel
 
         public RelayCommand PlayCommand { get; private set; }
         public RelayCommand PauseCommand { get; private set; }
-        public RelayCommand ForewardCommand { get; private set; }
+        public RelayCommand ForwardCommand { get; private set; }
         public RelayCommand BackCommand { get; private set; }
 
         public bool IsPlay

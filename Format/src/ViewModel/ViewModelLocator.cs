@@ -46,7 +46,7 @@ namespace Format.ViewModel
             SimpleIoc.Default.Register<ControllerPanelViewModel>();
 
             //视频格式
-            SimpleIoc.Default.Register<VideoForamtViewModel>();
+            SimpleIoc.Default.Register<VideoFormatViewModel>();
 
             //视频合并
             SimpleIoc.Default.Register<JoinListPanelViewModel>();
@@ -90,11 +90,11 @@ namespace Format.ViewModel
         }
 
         //视频格式
-        public VideoForamtViewModel VideoForam
+        public VideoFormatViewModel VideoFormat
         {
             get
             {
-                return ServiceLocator.Current.GetInstance<VideoForamtViewModel>();
+                return ServiceLocator.Current.GetInstance<VideoFormatViewModel>();
             }
         }
 

@@ -23,11 +23,11 @@ using FormatFactory.Utility;
 
 namespace Format.ViewModel
 {
-    public class VideoForamtViewModel : ViewModelBase
+    public class VideoFormatViewModel : ViewModelBase
     {
         private FormatEnum formatEnumType;
         private ObservableCollection<VideoFormatModel> videoFormats;
-        private bool canStrat;
+        private bool canStart;
         private string filePath;
         private double columnWidth =150d;
 
@@ -41,17 +41,17 @@ namespace Format.ViewModel
             }
         }
 
-        public VideoForamtViewModel()
+        public VideoFormatViewModel()
         {
-            StyleCommand = new RelayCommand<string>(StyleCommandExcuted, false);
-            OutPutFolderCommand = new RelayCommand(OutPutFolderCommandExcuted, false);
-            StartForamtCommand = new RelayCommand(StartForamtCommandExcuted, false);
-            ClearCommand = new RelayCommand(ClearCommandExcuted, false);
-            DeleteItemCommand = new RelayCommand<VideoFormatModel>(DeleteItemCommandExcuted, false);
-            OpenCommand = new RelayCommand<VideoFormatModel>(OpenCommandExcuted, false);
-            OpenFolderCommand = new RelayCommand<VideoFormatModel>(OpenFolderCommandExcuted, false);
-            OpenOriginFileCommand = new RelayCommand<VideoFormatModel>(OpenOriginFileCommandeExcuted, false);
-            FormatCommand = new RelayCommand<VideoFormatModel>(FormatCommandExcuted, false);
+            StyleCommand = new RelayCommand<string>(StyleCommandExecuted, false);
+            OutPutFolderCommand = new RelayCommand(OutPutFolderCommandExecuted, false);
+            StartFormatCommand = new RelayCommand(StartFormatCommandExecuted, false);
+            ClearCommand = new RelayCommand(ClearCommandExecuted, false);
+            DeleteItemCommand = new RelayCommand<VideoFormatModel>(DeleteItemCommandExecuted, false);
+            OpenCommand = new RelayCommand<VideoFormatModel>(OpenCommandExecuted, false);
+            OpenFolderCommand = new RelayCommand<VideoFormatModel>(OpenFolderCommandExecuted, false);
+            OpenOriginFileCommand = new RelayCommand<VideoFormatModel>(OpenOriginFileCommandExecuted, false);
+            FormatCommand = new RelayCommand<VideoFormatModel>(FormatCommandExecuted, false);
             Messenger.Default.Register<bool>(this, MessengerHelper.NoCanFormatModelToken, SetCanFormat);
             Messenger.Default.Register<bool>(this, MessengerHelper.CanFormatModelToken, SetCanFormat);
         }
@@ -70,7 +70,7 @@ namespace Format.ViewModel
             });
         }
 
-        private void StyleCommandExcuted(string type)
+        private void StyleCommandExecuted(string type)
         {
             FormatEnumType = type.GetFormatEnum();
         }
@@ -80,7 +80,7 @@ namespace Format.ViewModel
         /// Converts one item. The item is disabled and other formatting is blocked until the worker
         /// finishes.
         /// </summary>
-        private void FormatCommandExcuted(VideoFormatModel obj)
+        private void FormatCommandExecuted(VideoFormatModel obj)
         {
             obj.Enable = false;
             // The two tokens differ. The "false" goes to NoCanFormatModelToken and the "true" goes
@@ -98,7 +98,7 @@ namespace Format.ViewModel
             });
         }
 
-        private void OpenOriginFileCommandeExcuted(VideoFormatModel obj)
+        private void OpenOriginFileCommandExecuted(VideoFormatModel obj)
         {
             Process process = new Process()
             {
@@ -112,7 +112,7 @@ namespace Format.ViewModel
             process.Dispose();
         }
 
-        private void OpenFolderCommandExcuted(VideoFormatModel obj)
+        private void OpenFolderCommandExecuted(VideoFormatModel obj)
         {
             Process process = new Process()
             {
@@ -126,30 +126,30 @@ namespace Format.ViewModel
             process.Dispose();
         }
 
-        private void OpenCommandExcuted(VideoFormatModel model)
+        private void OpenCommandExecuted(VideoFormatModel model)
         {
             var window = new VideoPlayWindow(model.VideoSource);
             window.Show();
         }
 
-        private void DeleteItemCommandExcuted(VideoFormatModel model)
+        private void DeleteItemCommandExecuted(VideoFormatModel model)
         {
             VideoFormats.Remove(model);
         }
 
-        private void ClearCommandExcuted()
+        private void ClearCommandExecuted()
         {
             VideoFormats.Clear();
         }
         /// <summary>
         /// 开始视频格式转换
         /// </summary>
-        private void StartForamtCommandExcuted()
+        private void StartFormatCommandExecuted()
         {
             Messenger.Default.Send<bool>(false, MessengerHelper.NoCanFormatModelToken);
             // Items that are already converted are skipped. A second start only handles new
             // entries.
-            List<VideoFormatModel> formats = VideoFormats.Where(v => !v.IsFormated).ToList();
+            List<VideoFormatModel> formats = VideoFormats.Where(v => !v.IsFormatted).ToList();
 
             var queue = new ConcurrentQueue<VideoFormatModel>(formats);
             foreach (var item in formats)
@@ -248,13 +248,13 @@ namespace Format.ViewModel
                 // Progress is set to 100 on completion whatever the last reported value was.
                 format.Progress = 100;
                 format.CurrentStatus = LanguageHelper.GetValue("Completed"); 
-                format.IsFormated = true;
+                format.IsFormatted = true;
                 format.SavedFileSource = outFilePath;
                 format.IsSelected = true;
             });
         }
 
-        private void OutPutFolderCommandExcuted()
+        private void OutPutFolderCommandExecuted()
         {
             CommonOpenFileDialog dialog = new CommonOpenFileDialog();
             dialog.IsFolderPicker = true;
@@ -266,7 +266,7 @@ namespace Format.ViewModel
         /// <summary>
         /// 打开视频
         /// </summary>
-        public RelayCommand OpenVideoCommand => new RelayCommand(OpenVideoCommandExcuted,false);
+        public RelayCommand OpenVideoCommand => new RelayCommand(OpenVideoCommandExecuted,false);
         public RelayCommand<string> StyleCommand { get; private set; }
         /// <summary>
         /// 视频格式转换选择路径
@@ -275,7 +275,7 @@ namespace Format.ViewModel
         /// <summary>
         /// 开始视频格式转换
         /// </summary>
-        public RelayCommand StartForamtCommand { get; private set; }
+        public RelayCommand StartFormatCommand { get; private set; }
         /// <summary>
         /// 清除所有的视频
         /// </summary>
@@ -328,18 +328,18 @@ namespace Format.ViewModel
         private void VideoFormats_CollectionChanged(object sender, NotifyCollectionChangedEventArgs e)
         {
             var v = (ObservableCollection<VideoFormatModel>)sender;
-            CanStrat = v.Count > 0;
+            CanStart = v.Count > 0;
         }
 
         /// <summary>
         /// 是否可以开始视频格式转换
         /// </summary>
-        public bool CanStrat
+        public bool CanStart
         {
-            get => canStrat;
+            get => canStart;
             set
             {
-                Set(() => this.CanStrat, ref this.canStrat, value);
+                Set(() => this.CanStart, ref this.canStart, value);
             }
         }
         /// <summary>
@@ -353,7 +353,7 @@ namespace Format.ViewModel
                 // read.
                 if (string.IsNullOrWhiteSpace(filePath))
                 {
-                    filePath = FactoryService.Util.ValueBase.ForamtVideoDirectory;
+                    filePath = FactoryService.Util.ValueBase.FormatVideoDirectory;
                 }
                 return filePath;
             }
@@ -373,7 +373,7 @@ namespace Format.ViewModel
         /// Asks for a target format first, then probes the picked files with up to 3 running at
         /// once and adds the readable ones to the list.
         /// </summary>
-        private void OpenVideoCommandExcuted()
+        private void OpenVideoCommandExecuted()
         {
             // With no format chosen, a dialog is shown and nothing is opened.
             if (formatEnumType == FormatEnum.None)

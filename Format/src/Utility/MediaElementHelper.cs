@@ -4,7 +4,7 @@ using Unosquare.FFME.Common;
 
 namespace Format.Utility
 {
-    public static class MediamentHelper
+    public static class MediaElementHelper
     {
 
         /// <summary>

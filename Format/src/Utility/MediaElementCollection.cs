@@ -6,7 +6,7 @@ namespace Format.Utility
     /// <summary>
     /// Holds the cut and join players and wires them into their view models when they are assigned.
     /// </summary>
-    public class MediaMentCollection
+    public class MediaElementCollection
     {
         static MediaElement m_CutMediaElement;
         static MediaElement m_JoinMediaElement;
@@ -31,7 +31,7 @@ namespace Format.Utility
             };
 
             CutMediaElement.MessageLogged += CutMediaElement_FFmpegMessageLogged;
-            CutMediaElement.MediaOpened += App.Locator.ControllerPanel.MediaOpended;
+            CutMediaElement.MediaOpened += App.Locator.ControllerPanel.MediaOpened;
             App.Locator.PlayListPanel.MediaElement = CutMediaElement;
 
         }
