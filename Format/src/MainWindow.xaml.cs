@@ -53,13 +53,13 @@ namespace Format
 
             // Acts only while the cut page is shown: true refreshes panels 2 and 3, false closes
             // them. Dispatcher.Invoke lets a worker thread raise it.
-            AdsActionHelper.CutAdsjumboPanelOpenAction += (flag) =>
+            AdsActionHelper.CutAdsjumboPanelOpenAction += (open) =>
             {
                 this.Dispatcher.Invoke(() =>
                 {
                     if (this.mainFrame.Content is CutPage)
                     {
-                        if (!flag)
+                        if (!open)
                         {
                             adsjumboHelper?.Close(2);
                             adsjumboHelper?.Close(3);
@@ -74,10 +74,10 @@ namespace Format
             };
 
             // Panel 4 follows the media-open flag whatever page is current.
-            AdsActionHelper.CutAdsjumboActionMediaOpen += (flag) => {
+            AdsActionHelper.CutAdsjumboActionMediaOpen += (open) => {
                 this.Dispatcher.Invoke(() =>
                 {
-                    if (flag)
+                    if (open)
                     {
                         adsjumboHelper?.Update(4);
                     }

@@ -114,7 +114,7 @@ namespace Format.ViewModel
                         }
                         else
                         {
-                            double step = rd.Next(1, 20) / (double)100;
+                            double step = rd.Next(1, 20) / 100.0;
                             progress = progress > 99 ? progress : progress + step;
                         }
                         videoJoinProgress.ProgressUpdate(progress);

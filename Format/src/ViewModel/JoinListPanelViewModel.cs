@@ -45,7 +45,7 @@ namespace Format.ViewModel
             {
                 if (joinListModels == null)
                 {
-                    joinListModels = new ObservableCollection<JoinListModel>(new List<JoinListModel>());
+                    joinListModels = new ObservableCollection<JoinListModel>();
                 }
 
                 return joinListModels;
@@ -323,7 +323,7 @@ namespace Format.ViewModel
                 JoinMediaElement.Background = new SolidColorBrush(Colors.Black);
                 // The bottom controls show only when the list has items. IsWaiting, set while
                 // files load, is cleared here once playback actually starts.
-                IsShowControlOpen = joinListModels.Count > 0 ? true : false;
+                IsShowControlOpen = joinListModels.Count > 0;
                 IsJoinListPanelOpen = false;
                 App.Locator.Main.IsWaiting = false;
                 customMediaElementState = CustomMediaElementState.Playing;
@@ -577,12 +577,11 @@ namespace Format.ViewModel
             AllDuration -= model.Duration;
             for (int i = 0; i < joinListModels.Count; i++)
             {
-                var total = joinListModels[i].Duration.TotalSeconds / AllDuration.TotalSeconds;
-                joinListModels[i].Percent = total;
+                joinListModels[i].Percent = joinListModels[i].Duration.TotalSeconds / AllDuration.TotalSeconds;
                 joinListModels[i].Id = i;
             }
 
-            IsShowControlOpen = joinListModels.Count > 0 ? true : false;
+            IsShowControlOpen = joinListModels.Count > 0;
             if (!isShowControlOpen)
             {
                 // An empty list hides the controls and closes the player.
@@ -601,7 +600,7 @@ namespace Format.ViewModel
                 // already open, or no file loaded.
                 App.Locator.Main.IsWaiting = true;
                 List<JoinListModel> actualModels = new List<JoinListModel>();
-                // Probing and thumbnails run off the UI thread. JoinVideo adds to the bound
+                // Probing and thumbnails run off the UI thread. AddJoinVideo adds to the bound
                 // collections through the Dispatcher.
                 Task.Run(() =>
                 {
@@ -615,7 +614,7 @@ namespace Format.ViewModel
 
                     foreach (var item in addmodels)
                     {
-                        if (JoinVideo(item))
+                        if (AddJoinVideo(item))
                         {
                             actualModels.Add(item);
                         }
@@ -623,11 +622,10 @@ namespace Format.ViewModel
                    
                     for (int i = 0; i < JoinListModels.Count; i++)
                     {
-                        var total = JoinListModels[i].Duration.TotalSeconds / AllDuration.TotalSeconds;
-                        JoinListModels[i].Percent = total;
+                        JoinListModels[i].Percent = JoinListModels[i].Duration.TotalSeconds / AllDuration.TotalSeconds;
                         JoinListModels[i].Id = i;
                     }
-                    IsShowControlOpen = joinListModels.Count > 0 ? true : false;
+                    IsShowControlOpen = joinListModels.Count > 0;
                     App.Current.Dispatcher.Invoke(() =>
                     {
                         if (isShowControlOpen)
@@ -670,7 +668,7 @@ namespace Format.ViewModel
         /// or changing AllDuration when the probe reports a zero duration, which is treated as a
         /// damaged file and reported in a dialog.
         /// </summary>
-        private bool JoinVideo(JoinListModel model)
+        private bool AddJoinVideo(JoinListModel model)
         {
             int width = 256;
             TimeSpan time = TimeSpan.Zero;
@@ -679,9 +677,7 @@ namespace Format.ViewModel
             string format = string.Empty;
             string codeStyle = string.Empty;
             string formatRate = string.Empty;
-            bool hasaudio = FactoryService.Util.VideoCmdHelper.GetVideoAllDuration(model.FileSource, ref time, ref rate, ref other, ref format, ref codeStyle, ref formatRate);
-
-            model.HasAudio = hasaudio;
+            model.HasAudio = FactoryService.Util.VideoCmdHelper.GetVideoAllDuration(model.FileSource, ref time, ref rate, ref other, ref format, ref codeStyle, ref formatRate);
             model.Format = format;
             model.Duration = time;
             model.CodeStyle = codeStyle;

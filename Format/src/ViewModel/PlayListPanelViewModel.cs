@@ -82,8 +82,7 @@ namespace Format.ViewModel
                     // until it is dismissed.
                     foreach (var m in models)
                     {
-                        bool result = CutVcodec(m);
-                        if (result)
+                        if (AddCutVideo(m))
                         {
                             actualModels.Add(m);
                         }
@@ -128,9 +127,9 @@ namespace Format.ViewModel
         /// fills in the duration and thumbnail and appends the model to both lists on the UI
         /// thread.
         /// </summary>
-        private bool CutVcodec(VideoCutModel model)
+        private bool AddCutVideo(VideoCutModel model)
         {
-            int maxHeight = 256;
+            int width = 256;
 
             TimeSpan duration = TimeSpan.Zero;
             string rate = string.Empty;
@@ -154,7 +153,7 @@ namespace Format.ViewModel
             model.Duration = duration;
             string source;
             // The thumbnail is 256 by 256 * 9 / 16 = 144, which is 16:9.
-            WindowsThumbnailProvider.BitmapToBitmapImage(model.MediaSource, maxHeight, maxHeight * 9 / 16, ThumbnailOptions.None, out source);
+            WindowsThumbnailProvider.BitmapToBitmapImage(model.MediaSource, width, width * 9 / 16, ThumbnailOptions.None, out source);
             model.ImageSource = source;
             // The collections are bound to the view, so they are only changed through the
             // dispatcher.

@@ -215,14 +215,13 @@ namespace Format.ViewModel
         /// </summary>
         private void ProcessVideo(VideoFormatModel format)
         {
-            var Processing = LanguageHelper.GetValue("Processing");
+            var processing = LanguageHelper.GetValue("Processing");
             Application.Current.Dispatcher.Invoke(() =>
             {
-                format.CurrentStatus = Processing;
+                format.CurrentStatus = processing;
             });
             string outFilePath = string.Empty;
-            double progress = 0;
-            progress = 0.5;
+            double progress = 0.5;
             CmdVideoFormatHelper runProcess = new CmdVideoFormatHelper(format,
                 (time) =>
                 {
@@ -231,12 +230,11 @@ namespace Format.ViewModel
                         // Percent equals elapsed output time over source duration. For example, 30
                         // s of a 120 s source gives 25.00%. The duration is non-zero because
                         // AddFormatVideo rejects zero-length files.
-                        var rate = (double)time.TotalSeconds / format.Duration.TotalSeconds*100;
-                        progress = rate;
+                        progress = time.TotalSeconds / format.Duration.TotalSeconds*100;
                         Application.Current.Dispatcher.Invoke(() =>
                         {
                             format.Progress = progress;
-                            format.CurrentStatus = Processing+"  "+progress.ToString("0.00") + "%";
+                            format.CurrentStatus = processing+"  "+progress.ToString("0.00") + "%";
                         });
                     }
                 });
@@ -486,10 +484,10 @@ namespace Format.ViewModel
         /// </summary>
         private bool AddFormatVideo(VideoFormatModel model)
         {
-            int maxHeight = 256;
+            int width = 256;
 
             TimeSpan duration = TimeSpan.Zero;
-            string rate = string.Empty; ;
+            string rate = string.Empty;
             string bitrate = string.Empty;
             VideoCmdHelper.GetVideoDuration(model.VideoSource, out duration, out rate, out bitrate);
             // The duration is stored before the check, so a rejected model keeps TimeSpan.Zero.
@@ -530,7 +528,7 @@ namespace Format.ViewModel
             }
             string source;
             // The thumbnail is 256 by 144, which is 16:9, the same as in the playlist.
-            WindowsThumbnailProvider.BitmapToBitmapImage(model.VideoSource, maxHeight, maxHeight * 9 / 16, ThumbnailOptions.None, out source);
+            WindowsThumbnailProvider.BitmapToBitmapImage(model.VideoSource, width, width * 9 / 16, ThumbnailOptions.None, out source);
             model.ImageSource = source;
             model.Rate = rate;
             Application.Current.Dispatcher.Invoke(() =>
