@@ -24,7 +24,7 @@ namespace Format.View
             System.Diagnostics.Process.Start(string.Format("{0}{1}", click.Tag, click.Content));
         }
 
-        private void Button_Click1(object sender, RoutedEventArgs e)
+        private void LocalizedLink_Click(object sender, RoutedEventArgs e)
         {
             Button click = sender as Button;
             string url = string.Format("{0}{1}", click.Tag, click.Content);
